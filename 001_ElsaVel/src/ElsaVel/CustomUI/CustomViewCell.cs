@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ElsaVel.CustomUI
+{
+    public class CustomViewCell : ViewCell
+    {
+        public CustomViewCell()
+        {
+        }
+    }
+}

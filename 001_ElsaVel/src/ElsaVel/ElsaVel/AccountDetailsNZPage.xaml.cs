@@ -1,0 +1,255 @@
+using Autofac;
+using Com.OneSignal;
+using ElsaVel.BusinessLogic.Constants;
+using ElsaVel.BusinessLogic.Http.Interfaces;
+using ElsaVel.BusinessLogic.Models.Request;
+using ElsaVel.BusinessLogic.Services;
+using ElsaVel.BusinessLogic.Setup;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Plugin.GoogleAnalytics;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using ElsaVel.BusinessLogic;
+using ElsaVel.Constants;
+using ElsaVel.CustomUI;
+using ElsaVel.Utils;
+
+namespace ElsaVel
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class AccountDetailsNZPage : ContentPage
+	{
+		readonly IReachability _reachability;
+		readonly ISyncService _syncService;
+		readonly IUserService _userService;
+
+		public AccountDetailsNZPage()
+		{
+			InitializeComponent();
+
+			using (var scope = AppContainer.Container.BeginLifetimeScope())
+			{
+				_reachability = scope.Resolve<IReachability>();
+				_syncService = scope.Resolve<ISyncService>();
+				_userService = scope.Resolve<IUserService>();
+			}
+
+			NavigationPage.SetHasNavigationBar(this, false);
+			BindingContext = new BindableProperties();
+
+			InitPage();
+			SetupEvents();
+		}
+
+		void InitPage()
+		{
+			PickerType.Items.Clear();
+			PickerType.Items.Add("Select your user type");
+
+			foreach (var userType in GlobalSettings.UserTypeArray)
+			{
+				PickerType.Items.Add(userType);
+			}
+
+			PickerType.SelectedIndex = 0;
+		}
+
+		void SetupEvents()
+		{
+			PickerType.SelectedIndexChanged += SelectedIndexChanged;
+
+			BackButton.GestureRecognizers.Add(new TapGestureRecognizer
+			{
+				Command = new Command(() =>
+				{
+					Application.Current.MainPage = new LoginPage();
+				})
+			});
+
+			ButtonCreate.GestureRecognizers.Add(new TapGestureRecognizer
+			{
+				Command = new Command(async () =>
+				{
+					await CreateAccount();
+				})
+			});
+
+			ImageTCLabel.GestureRecognizers.Add(new TapGestureRecognizer()
+			{
+				Command = new Command(async () =>
+				{
+					var appModel = _syncService.GetPublicAppData();
+
+					if (appModel == null)
+					{
+						LoadingOverlay.IsVisible = true;
+
+						if (!_reachability.IsHostReachable())
+						{
+							await DisplayAlert("Oops...", "Unable to connect to the internet. Please check that wifi or mobile data is enabled.", "OK");
+						}
+						else appModel = await _syncService.SyncPublicAppData();
+
+						LoadingOverlay.IsVisible = false;
+					}
+
+					if (appModel != null)
+						await Navigation.PushModalAsync(new TermsConditionsPage());
+					else
+						await DisplayAlert("Oops...", "Terms and conditions could not be loaded at this time. Please ensure you are connected to the internet and try again.", "OK");
+				})
+			});
+
+			FocusLinker.Link(LabelEmail, EntryEmail);
+			FocusLinker.Link(LabelConfirmEmail, EntryConfirmEmail);
+			FocusLinker.Link(LabelPassword, EntryPassword);
+			FocusLinker.Link(LabelFirstName, EntryFirstName);
+			FocusLinker.Link(LabelLastName, EntryLastName);
+			FocusLinker.Link(LabelPhoneNumber, EntryPhoneNumber);
+			FocusLinker.Link(LabelCompanyName, EntryCompanyName);
+
+			FocusLinker.Link(ImgTypeArrow, PickerType);
+			FocusLinker.Link(StackType, PickerType);
+		}
+
+		void SelectedIndexChanged(object sender, EventArgs e)
+		{
+			var picker = (Picker)sender;
+
+			if (picker.SelectedIndex == 0)
+				picker.SelectedIndex = 1;
+		}
+
+		async Task CreateAccount()
+		{
+			var isFormValid = await ValidateForm();
+
+			if (!isFormValid) return;
+
+			LoadingOverlay.IsVisible = true;
+
+			if (!_reachability.IsHostReachable())
+			{
+				LoadingOverlay.IsVisible = false;
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Unable to connect to the internet. Please check that wifi or mobile data is enabled.", "OK");
+				return;
+			}
+
+			var registerRequest = new RegisterRequest
+			{
+				FirstName = EntryFirstName.Text.Trim().Split(' ').First(),
+				LastName = EntryLastName.Text.Trim().Split(' ').Last(),
+				Password = EntryPassword.Text,
+				Email = EntryEmail.Text,
+				PhoneNumber = EntryPhoneNumber.Text,
+				CompanyName = EntryCompanyName.Text,
+				StateStr = string.Empty,
+				UserTypeStr = PickerType.SelectedItem.ToString(),
+				CountryCode = 2
+			};
+
+			var response = await _userService.RegisterNZ(registerRequest);
+
+			await _syncService.SyncPublicAppData();
+
+			LoadingOverlay.IsVisible = false;
+
+			if (response.Successful)
+			{
+				await _userService.Login(EntryEmail.GetEntryText.Trim(), EntryPassword.GetEntryText.Trim());
+				OneSignal.Current.SyncHashedEmail(EntryEmail.GetEntryText.Trim().ToLower());
+				GoogleAnalytics.Current.Tracker.SendView(EntryEmail.GetEntryText.Trim() + "-" + PickerType.SelectedItem + "-Registered");
+				Application.Current.MainPage = new ThankYouPage();
+			}
+			else
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", response.Message, "OK");
+			}
+		}
+
+		async Task<bool> ValidateForm()
+		{
+			if (string.IsNullOrEmpty(EntryEmail.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter your email address", "OK");
+				return false;
+			}
+
+			if (!Common.ValidateEmail(EntryEmail.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter a valid email address", "OK");
+				return false;
+			}
+
+			if (string.IsNullOrEmpty(EntryConfirmEmail.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please re-type your email address", "OK");
+				return false;
+			}
+
+			if (EntryEmail.Text != EntryConfirmEmail.Text)
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Email addresses do not match", "OK");
+				return false;
+			}
+
+			if (string.IsNullOrEmpty(EntryPassword.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter your new password", "OK");
+				return false;
+			}
+
+			if (EntryPassword.Text.Length < 6)
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter a password that contains at least 6 characters", "OK");
+				return false;
+			}
+
+			if (string.IsNullOrEmpty(EntryFirstName.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter your first name", "OK");
+				return false;
+			}
+
+			if (string.IsNullOrEmpty(EntryLastName.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter your last name", "OK");
+				return false;
+			}
+
+			if (string.IsNullOrEmpty(EntryPhoneNumber.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter your phone number", "OK");
+				return false;
+			}
+
+			if (string.IsNullOrEmpty(EntryCompanyName.Text))
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please enter your company name", "OK");
+				return false;
+			}
+
+			if (PickerType.SelectedIndex == 0)
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please select your type", "OK");
+				return false;
+			}
+
+			if (!CheckTC.IsChecked)
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "Please read and agree to the terms and conditions", "OK");
+				return false;
+			}
+
+			if (!CheckAge.IsChecked)
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...", "You need to be at least 18 to play this game", "OK");
+				return false;
+			}
+
+			return true;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace ElsaVel.Interfaces
+{
+    public interface IBaseUrl
+    {
+        string Get();
+        string GetTemplate(string fileName);
+    }
+}

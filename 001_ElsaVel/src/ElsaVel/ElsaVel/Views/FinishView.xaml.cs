@@ -1,0 +1,33 @@
+using ElsaVel.BusinessLogic.Enums;
+using ElsaVel.Constants;
+using ElsaVel.Models;
+using ElsaVel.Utils;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ElsaVel.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class FinishView : ContentView
+	{
+		public FinishView ()
+		{
+			InitializeComponent ();
+			BindingContext = new BindableProperties ();
+		}
+		protected override void OnParentSet()
+		{
+			base.OnParentSet();
+			if (Parent == null)
+				return;
+			(this.FindParentElement<MainPage>() as MainPage).SetNavigation (false, Color.FromHex("#fa685f"), Color.White, Color.FromHex("#fa685f"), MainPageFooter.None);
+		}
+
+		private void ButtonSeePicks_Clicked(object sender, EventArgs e)
+		{
+			var parent = this.FindParentElement<MainPage>();
+			(parent as MainPage).PicksClicked ();
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+using Xamarin.Forms;
+
+namespace ElsaVel.Utils
+{
+    public class XamarinElement
+    {
+        public static T FindParentElement<T>(Element current)
+        {
+            try
+            {
+                // check the parent
+                if (current.Parent is T)
+                    return (T)(object)current.Parent;
+                else
+                    return FindParentElement<T>(current.Parent);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+    }
+}

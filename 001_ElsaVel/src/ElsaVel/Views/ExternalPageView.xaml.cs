@@ -1,0 +1,69 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using ElsaVel.BusinessLogic.Setup;
+using Autofac;
+using ElsaVel.BusinessLogic.Storage.Interfaces;
+using ElsaVel.Interfaces;
+using System.Xml.Serialization;
+using ElsaVel.BusinessLogic.Enums;
+using ElsaVel.Utils;
+
+namespace ElsaVel.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ExternalPageView : ContentView
+    {
+        private string _url = string.Empty;
+        private View _returView;
+
+        private readonly IStorageProvider _storageProvider;
+
+        public ExternalPageView(string url, View returView)
+        {
+            InitializeComponent();
+
+            using (var scope = AppContainer.Container.BeginLifetimeScope())
+            {
+                _storageProvider = scope.Resolve<IStorageProvider>();
+            }
+
+            _returView = returView;
+
+            if (!string.IsNullOrEmpty(url))
+            {
+                _url = url;
+
+                if (!url.Trim().StartsWith("http"))
+                {
+                    string template = DependencyService.Get<IBaseUrl>().GetTemplate("terms_condition.html");
+                    var hWWS = new HtmlWebViewSource();
+                    hWWS.Html = template.Replace("{{body}}", _url);
+                    WebWrapper.Source = hWWS;
+                }
+                else
+                {
+                    WebWrapper.Source = _url;
+                }
+            }
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent == null)
+            {
+                return;
+            }
+
+            try
+            {
+                this.FindParentElement<MainPage>().SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.SideMenu, _returView, BackButtonType.DirectVisibility, false);
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using ElsaVel.BusinessLogic.Enums;
+using ElsaVel.Utils;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ElsaVel.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TrophyView : ContentView
+    {
+        private readonly View _returnView;
+        private readonly TrophyType _tropyType;
+
+        public TrophyView(TrophyType type, View returnView)
+        {
+			InitializeComponent();
+            BindingContext = new Constants.BindableProperties();
+            _tropyType = type;
+            _returnView = returnView;
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            if (Parent == null)
+                return;
+
+            InitPage();
+            SetupEvents();
+        }
+
+        private void InitPage()
+        {
+            switch (_tropyType)
+            {
+                case TrophyType.Top10:
+                    SetupTropy("#ffde0f","animation_top10.json", "YOU'RE PURE GOLD", "YOU'RE IN THE TOP TEN PLAYERS.");
+                    break;
+                case TrophyType.Top50:
+                    SetupTropy("#c1cdd8", "animation_top50.json", "BREAKING THE LEADERBOARD!", "YOU'RE IN THE TOP FIFTY PLAYERS.");
+                    break;
+                case TrophyType.Top100:
+                    SetupTropy("#fb9e72","animation_top100.json", "CONGRATULATIONS", "YOU'RE IN THE ONE HUNDRED BEST PLAYERS.");
+                    break;
+                case TrophyType.Astronaut:
+                    SetupTropy("#283a5d", "animation_astronaut.json", "YOU'RE OUTER SPACE!", "YOU MUST COME FROM ANOTHER PLACE. YOU GOT TWO PREDICTIONS RIGHT IN A ROW.");
+                    break;
+                case TrophyType.AutoPicks2WeeksInARow:
+					SetupTropy("#4a8bdb","animation_autopicks.json", "HOMEWORK IS DONE!", "EVERY WEEK YOU'VE MADE YOUR PICKS!");
+                    break;
+                case TrophyType.AutoPicksAWeek:
+                    SetupTropy("#4ec2e7", "animation_octopus.json", "WHERE ARE YOU HIDING PAUL?", "WE KNOW THAT PAUL THE OCTOPUS IS HELPING YOU OUT, BUT STILL YOU GOT THREE PREDICTIONS RIGHT IN A ROW.");
+                    break;
+                case TrophyType.ScoreoverThreshold:
+                    SetupTropy("#2f2854", "animation_comet.json", "YOU'RE UNSTOPPABLE", "YOU GOT MORE THAN 150 POINTS IN TOTAL");
+                    break;
+            }   
+        }
+
+        private void SetupEvents()
+        {
+            var tapGesture = new TapGestureRecognizer();
+            tapGesture.Tapped += Gesture_Tapped;
+            MaskView.GestureRecognizers.Add(tapGesture);
+
+        }
+
+        private void Gesture_Tapped(object sender, EventArgs e)
+        {
+            this.FindParentElement<MainPage>().OpenView(_returnView);
+        }
+
+        private void SetupTropy(string background, string animationJson, string title, string description)
+        {
+			Color traficoColor = Color.FromHex(background);
+            
+            this.FindParentElement<MainPage>().SetNavigation(true, traficoColor, Color.White, traficoColor, MainPageFooter.Hide, _returnView, BackButtonType.Back, true);
+			ContentWrapper.BackgroundColor = traficoColor;
+            TitleLabel.Text = title;
+            AnimationView.Animation = animationJson;
+            DescriptionLabel.Text = description;
+        }
+    }
+}

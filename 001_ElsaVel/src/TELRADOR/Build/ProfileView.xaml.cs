@@ -1,0 +1,208 @@
+using System;
+using Autofac;
+using ElsaVel.BusinessLogic.Enums;
+using ElsaVel.BusinessLogic.Http.Interfaces;
+using ElsaVel.BusinessLogic.Models;
+using ElsaVel.BusinessLogic.Services;
+using ElsaVel.BusinessLogic.Setup;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ElsaVel.Constants;
+using ElsaVel.BusinessLogic.Models.Response;
+using ElsaVel.Utils;
+using System.Collections.Generic;
+using ElsaVel.CustomUI;
+
+namespace ElsaVel.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ProfileView
+	{
+		private MainPage _parent;
+		private readonly IReachability _reachability;
+		private readonly IUserService _userService;
+		private readonly ISyncService _syncService;
+
+		public ProfileView()
+		{
+			InitializeComponent();
+
+			using (var scope = AppContainer.Container.BeginLifetimeScope())
+			{
+				_reachability = scope.Resolve<IReachability>();
+				_userService = scope.Resolve<IUserService>();
+				_syncService = scope.Resolve<ISyncService>();
+			}
+
+			BindingContext = new BindableProperties();
+			BindingTrophies();
+		}
+
+		protected override void OnParentSet()
+		{
+			base.OnParentSet();
+			SetEvents();
+		}
+		void SetEvents()
+		{
+			if (Parent == null)
+				return;
+			var appModel = _syncService.GetPublicAppData();
+
+			_parent = this.FindParentElement<MainPage>();
+			_parent.SetNavigation(false, Color.FromHex("#0e4375"), Color.White, Color.FromHex("#0e4375"), MainPageFooter.TimerAndProgress, null, BackButtonType.None, true);
+			TermWrapper.GestureRecognizers.Add(new TapGestureRecognizer()
+			{
+				Command = new Command(() =>
+				{
+					_parent.SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.Navigation, this, BackButtonType.SecondBack, true);
+					_parent.OpenView(new ExternalPageView(appModel.TermsAndConditions, this));
+				})
+			});
+			PolicyWrapper.GestureRecognizers.Add(new TapGestureRecognizer()
+			{
+				Command = new Command(() =>
+				{
+					_parent.SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.Navigation, this, BackButtonType.SecondBack, true);
+					_parent.OpenView(new ExternalPageView(appModel.PrivacyPolicy, this));
+				})
+			});
+
+
+		}
+
+		private void BindingTrophies()
+		{
+
+			var user = _syncService.GetPersonalAppData();
+			var player = user.Data.Player;
+			LabelName.Text = $"{player.FirstName.ToUpper()} {player.LastName.ToUpper()}";
+			LabelShortName.Text = player.ShortName;
+
+			var ltrophies = new List<TropyBindingModel>();
+			if (user.Data.Player.TrophyLeader10.HasValue)
+			{
+				if(user.Data.Player.TrophyLeader10.Value)
+					ltrophies.Add(new TropyBindingModel{Filename = "trophy_leader_10",TrophyType = TrophyType.LEADER_10});
+			}
+
+			if (user.Data.Player.TrophyLeader50.HasValue)
+			{
+				if (user.Data.Player.TrophyLeader50.Value)
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_50", TrophyType = TrophyType.LEADER_50 });
+			}
+			if (user.Data.Player.TrophyLeader100.HasValue)
+			{
+				if (user.Data.Player.TrophyLeader100.Value)
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_100", TrophyType = TrophyType.LEADER_100 });
+			}
+			if (user.Data.Player.TrophyPoints150.HasValue)
+			{
+				if (user.Data.Player.TrophyPoints150.Value)
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_commet", TrophyType = TrophyType.COMMED });
+			}
+			if (user.Data.Player.TrophyMadePicks.HasValue)
+			{
+				if (user.Data.Player.TrophyMadePicks.Value)
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_homework", TrophyType = TrophyType.HOMEWORK });
+			}
+			if (user.Data.Player.TrophyConsectiveWin2.HasValue)
+			{
+				if (user.Data.Player.TrophyConsectiveWin2.Value)
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_astronaut", TrophyType = TrophyType.ASTRONAMUNT });
+			}
+			if (user.Data.Player.TrophyConsectiveWin3.HasValue)
+			{
+				if (user.Data.Player.TrophyConsectiveWin3.Value)
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_octopus", TrophyType = TrophyType.OCTOPUS });
+			}
+
+			var count = ltrophies.Count;
+			for (int _i = 0; _i < count; _i += 3)
+			{
+				BindingTrophy(ltrophies[_i], count >= _i + 2 ? ltrophies[_i + 1] : null, count >= _i + 3 ? ltrophies[_i + 2] : null);
+			}
+
+			if (count == 0)
+			{
+				
+				var mes = new Label()
+				{
+					Margin = new Thickness(10,0,10,0),
+					Text = "You have not yet earned any trophies",
+					FontFamily = new Fonts().BrandonGrotesqueMedium,
+					FontSize = 15
+				};
+				TrophiesWrapper.Children.Add(mes);
+
+			}
+		}
+
+		private void BindingTrophy(TropyBindingModel t1, TropyBindingModel t2, TropyBindingModel t3)
+		{
+			var wrapper = new StackLayout
+			{
+				Orientation = StackOrientation.Horizontal,
+				HorizontalOptions = LayoutOptions.Fill
+
+			};
+
+			var gesture = new TapGestureRecognizer();
+			gesture.Tapped += Trophy_Tapped;
+
+			wrapper.Children.Add(BuildImage(t1, gesture));
+			wrapper.Children.Add(BuildImage(t2, gesture));
+			wrapper.Children.Add(BuildImage(t3, gesture));
+			TrophiesWrapper.Children.Add(wrapper);
+		}
+
+		private CustomImage BuildImage(TropyBindingModel tropy, TapGestureRecognizer gesture)
+		{
+			if (tropy != null)
+			{
+				var image = new CustomImage
+				{
+					Source = tropy.Filename,
+					TrophyType = tropy.TrophyType,
+					Margin = new Thickness(0, 0, 10, 0),
+					HorizontalOptions = LayoutOptions.End,
+					WidthRequest = 100
+				};
+				image.GestureRecognizers.Add(gesture);
+				return image;
+			}
+			else
+			{
+				return new CustomImage
+				{
+					Source = "trophie_empty",
+					TrophyType = TrophyType.UNKNOWN,
+					HorizontalOptions = LayoutOptions.CenterAndExpand,
+					WidthRequest = 100
+				};
+			}
+		}
+
+		private void Trophy_Tapped(object sender, EventArgs e)
+		{
+			var image = sender as CustomImage;
+			if (image.TrophyType != TrophyType.UNKNOWN)
+			{
+				_parent.OpenView(new TrophyView(image.TrophyType, this));
+			}
+
+
+		}
+
+		private void ButtonEdit_Clicked(object sender, EventArgs e)
+		{
+			_parent.OpenView(new ProfileEditView{VerticalOptions = LayoutOptions.FillAndExpand});
+		}
+
+		private void ButtonSignOut_OnClicked(object sender, EventArgs e)
+		{
+			_userService.Logout();
+			Application.Current.MainPage = new LoginPage();
+		}
+	}
+}

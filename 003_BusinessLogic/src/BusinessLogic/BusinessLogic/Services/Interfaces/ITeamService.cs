@@ -1,0 +1,9 @@
+using ElsaVel.BusinessLogic.Models;
+
+namespace ElsaVel.BusinessLogic.Services
+{
+    public interface ITeamService
+    {
+        Team GetTeamById(int teamId);
+    }
+}
