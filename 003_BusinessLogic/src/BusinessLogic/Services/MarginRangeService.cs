@@ -31,19 +31,19 @@ namespace ElsaVel.BusinessLogic.Services
 
             switch (margin)
             {
-                case MarginRange.Range1:
+                case MarginRange.MarginLeft1:
                     returnValue = "DRAW";
                     break;
-                case MarginRange.Range2:
+                case MarginRange.MarginLeft2:
                     returnValue = $"1-{_appData.ScoreRange1}";
                     break;
-                case MarginRange.Range3:
+                case MarginRange.MarginLeft3:
                     returnValue = $"{_appData.ScoreRange1 + 1}-{_appData.ScoreRange2}";
                     break;
-                case MarginRange.Range4:
+                case MarginRange.MarginLeft4:
                     returnValue = $"{_appData.ScoreRange2 + 1}-{_appData.ScoreRange3}";
                     break;
-                case MarginRange.Range5:
+                case MarginRange.MarginLeft5:
                     returnValue = $"{_appData.ScoreRange3 + 1}+";
                     break;
             }

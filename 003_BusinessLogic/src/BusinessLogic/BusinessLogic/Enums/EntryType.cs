@@ -1,0 +1,7 @@
+namespace ElsaVel.BusinessLogic.Enums
+{
+    public enum EntryType
+    {
+        NoBorder
+    }
+}

@@ -1,0 +1,8 @@
+namespace ElsaVel.BusinessLogic.Enums
+{
+    public enum FeedTypes
+    {
+        Public,
+        Private
+    }
+}
