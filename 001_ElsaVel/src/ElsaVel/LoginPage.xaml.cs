@@ -165,7 +165,7 @@ namespace ElsaVel
 
         private void ButtonCreate_Clicked()
         {
-            Application.Current.MainPage = new NavigationPage(new AccountDetailsPage());
+            Application.Current.MainPage = new NavigationPage(Environment.GetEnvironmentVariable("ELSAVEL_COUNTRY") == "NZ" ? new AccountDetailsNZPage() : new AccountDetailsPage());
         }
 
     }

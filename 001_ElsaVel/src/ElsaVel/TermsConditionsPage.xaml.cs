@@ -1,6 +1,5 @@
 using Autofac;
 using ElsaVel.Constants;
-using ElsaVel.Helpers;
 using ElsaVel.Interfaces;
 using ElsaVel.BusinessLogic.Services;
 using ElsaVel.BusinessLogic.Setup;

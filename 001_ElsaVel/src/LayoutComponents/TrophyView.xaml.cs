@@ -35,25 +35,25 @@ namespace ElsaVel.Views
         {
             switch (_tropyType)
             {
-                case TrophyType.Top10:
+                case TrophyType.Club10:
                     SetupTropy("#ffde0f","animation_top10.json", "YOU'RE PURE GOLD", "YOU'RE IN THE TOP TEN PLAYERS.");
                     break;
-                case TrophyType.Top50:
+                case TrophyType.Club50:
                     SetupTropy("#c1cdd8", "animation_top50.json", "BREAKING THE LEADERBOARD!", "YOU'RE IN THE TOP FIFTY PLAYERS.");
                     break;
-                case TrophyType.Top100:
+                case TrophyType.Club100:
                     SetupTropy("#fb9e72","animation_top100.json", "CONGRATULATIONS", "YOU'RE IN THE ONE HUNDRED BEST PLAYERS.");
                     break;
-                case TrophyType.Astronaut:
+                case TrophyType.Astronant:
                     SetupTropy("#283a5d", "animation_astronaut.json", "YOU'RE OUTER SPACE!", "YOU MUST COME FROM ANOTHER PLACE. YOU GOT TWO PREDICTIONS RIGHT IN A ROW.");
                     break;
-                case TrophyType.AutoPicks2WeeksInARow:
+                case TrophyType.Homework:
 					SetupTropy("#4a8bdb","animation_autopicks.json", "HOMEWORK IS DONE!", "EVERY WEEK YOU'VE MADE YOUR PICKS!");
                     break;
-                case TrophyType.AutoPicksAWeek:
+                case TrophyType.Octorus:
                     SetupTropy("#4ec2e7", "animation_octopus.json", "WHERE ARE YOU HIDING PAUL?", "WE KNOW THAT PAUL THE OCTOPUS IS HELPING YOU OUT, BUT STILL YOU GOT THREE PREDICTIONS RIGHT IN A ROW.");
                     break;
-                case TrophyType.ScoreoverThreshold:
+                case TrophyType.Unstoppable:
                     SetupTropy("#2f2854", "animation_comet.json", "YOU'RE UNSTOPPABLE", "YOU GOT MORE THAN 150 POINTS IN TOTAL");
                     break;
             }   

@@ -65,11 +65,11 @@ namespace ElsaVel.Views
             }
 
             _parent = this.FindParentElement<MainPage>();
-            _parent.SetNavigation(showHeader: false,
-                backgroundColor: Color.White,
-                statusBarColor: Color.FromHex("#45cb5e"),
-                primaryColor: Color.White,
-                navigationFooter: MainPageFooter.PicksResult);
+            _parent.SetNavigation(needBackBtn: false,
+                HeaderBg: Color.White,
+                ShortNameBg: Color.FromHex("#45cb5e"),
+                ShortNameColor: Color.White,
+                footer: MainPageFooter.PicksResult);
 
             _appData = _syncService.GetPublicAppData();
             await BindingRound();

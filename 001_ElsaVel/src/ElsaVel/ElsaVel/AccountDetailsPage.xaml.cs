@@ -11,7 +11,6 @@ using ElsaVel.BusinessLogic.Services;
 using ElsaVel.BusinessLogic.Setup;
 using ElsaVel.Constants;
 using ElsaVel.CustomUI;
-using ElsaVel.TagProcessors;
 using ElsaVel.Utils;
 using ElsaVel.Views;
 using Com.OneSignal;

@@ -6,14 +6,8 @@ using ElsaVel.Constants;
 using ElsaVel.CustomUI;
 using ElsaVel.Views;
 using Autofac;
-using ElsaVel.BusinessLogic.Interface.Services;
-using ElsaVel.BusinessLogic.Classes.DataObjects;
 using System.Dynamic;
-using ElsaVel.BusinessLogic.Singleton;
-using ElsaVel.Classes;
-using ElsaVel.BusinessLogic.Classes.ViewModels;
 using ElsaVel.BusinessLogic.Enums;
-using Acr.UserDialogs;
 using System.Threading.Tasks;
 using FFImageLoading;
 

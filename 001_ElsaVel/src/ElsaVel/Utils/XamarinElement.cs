@@ -3,9 +3,9 @@ using Xamarin.Forms;
 
 namespace ElsaVel.Utils
 {
-    public class XamarinElement
+    public static class XamarinElement
     {
-        public static T FindParentElement<T>(Element current)
+        public static T FindParentElement<T>(this Element current)
         {
             try
             {

@@ -13,7 +13,6 @@ using ElsaVel.BusinessLogic.Setup;
 using ElsaVel.BusinessLogic.Storage.Interfaces;
 using ElsaVel.Constants;
 using ElsaVel.CustomUI;
-using ElsaVel.Exceptions;
 using ElsaVel.UIModel;
 using ElsaVel.Utils;
 using Plugin.GoogleAnalytics;
@@ -93,10 +92,10 @@ namespace ElsaVel.Views
         private async Task InitPage()
         {
             _parent.SetNavigation(
-                isNavigationBarVisible: false,
-                navigationBarBackColor: Color.White,
-                statusBarBackColor: Color.FromHex("#45cb5e"),
-                statusBarTextColor: Color.White,
+                needBackBtn: false,
+                HeaderBg: Color.White,
+                ShortNameBg: Color.FromHex("#45cb5e"),
+                ShortNameColor: Color.White,
                 footer: MainPageFooter.Hide);
 
             if (!CheckResult())
@@ -142,7 +141,7 @@ namespace ElsaVel.Views
         private async Task<bool> CheckTrophies()
         {
             var trophyType = await _trophyService.CheckUnopenedTrophy();
-            if (trophyType != TrophyType.None)
+            if (trophyType != TrophyType.Empty)
             {
                 GoogleAnalytics.Current.Tracker.SendView(_personal.Data.Player.Email + trophyType + "-Trophy");
 

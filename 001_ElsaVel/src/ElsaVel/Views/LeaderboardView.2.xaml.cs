@@ -1,10 +1,6 @@
 using System;
 using FFImageLoading.Forms;
-using ElsaVel.BusinessLogic.Helpers;
-using ElsaVel.BusinessLogic.Interface;
-using ElsaVel.BusinessLogic.Objects;
 using ElsaVel.BusinessLogic.Services;
-using ElsaVel.BusinessLogic.Statics;
 using ElsaVel.CustomUI;
 using Xamarin.Forms;
 
@@ -12,8 +8,6 @@ namespace ElsaVel.Views
 {
     public partial class LeaderboardView : ContentView
     {
-        IViewSwitcher _viewSwitcher;
-
         RelativeLayout OutWrapper;
         StackLayout StackMessage;
         ListView ViewUsers;
@@ -24,14 +18,6 @@ namespace ElsaVel.Views
         CustomLabel LabelShortName;
         Label LabelPoints;
         CustomButton ButtonPrizes;
-
-        public LeaderboardView(IViewSwitcher viewSwitcher)
-        {
-            this.BindingContext = ElsaVelState.LeaderboardViewModel;
-            _viewSwitcher = viewSwitcher;
-
-            InitializeComponent();
-        }
 
         void InitializeComponent()
         {
@@ -95,9 +81,7 @@ namespace ElsaVel.Views
             {
                 SeparatorVisibility = SeparatorVisibility.None
             };
-            RowTemplateLoader rowTemplateLoader = new RowTemplateLoader();
-            rowTemplateLoader.root = this;
-            ViewUsers.ItemTemplate = new DataTemplate(rowTemplateLoader.LoadDataTemplate);
+            ViewUsers.ItemTemplate = new DataTemplate(new LeaderboardItemTemplate().LoadDataTemplate);
 
             OutWrapper.Children.Add(ViewUsers,
                                     yConstraint: Constraint.RelativeToParent(
@@ -347,11 +331,6 @@ namespace ElsaVel.Views
                                         (parent) => parent.Height * 1));
 
             Content = rootLayout;
-        }
-
-        void ButtonPrizes_Clicked(object sender, EventArgs e)
-        {
-            _viewSwitcher.Switch(new RoundView(_viewSwitcher));
         }
     }
 }

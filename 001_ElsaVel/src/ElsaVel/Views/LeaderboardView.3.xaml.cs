@@ -6,7 +6,6 @@ namespace ElsaVel.Views
 
     using ElsaVel.CustomUI;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LeaderboardView : ContentView
     {
         private sealed partial class LeaderboardItemTemplate

@@ -108,7 +108,7 @@ namespace ElsaVel.Views
 			return true;
 		}
 
-		private async Task Button_OnClicked( object sender, EventArgs e )
+		private async void Button_OnClicked( object sender, EventArgs e )
 		{
 			if( !await ValidateForm() )
 			{

@@ -83,38 +83,38 @@ namespace ElsaVel.Views
 			if (user.Data.Player.TrophyLeader10.HasValue)
 			{
 				if(user.Data.Player.TrophyLeader10.Value)
-					ltrophies.Add(new TropyBindingModel{Filename = "trophy_leader_10",TrophyType = TrophyType.LEADER_10});
+					ltrophies.Add(new TropyBindingModel{Filename = "trophy_leader_10",TrophyType = TrophyType.Club10});
 			}
 
 			if (user.Data.Player.TrophyLeader50.HasValue)
 			{
 				if (user.Data.Player.TrophyLeader50.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_50", TrophyType = TrophyType.LEADER_50 });
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_50", TrophyType = TrophyType.Club50 });
 			}
 			if (user.Data.Player.TrophyLeader100.HasValue)
 			{
 				if (user.Data.Player.TrophyLeader100.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_100", TrophyType = TrophyType.LEADER_100 });
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_100", TrophyType = TrophyType.Club100 });
 			}
 			if (user.Data.Player.TrophyPoints150.HasValue)
 			{
 				if (user.Data.Player.TrophyPoints150.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_commet", TrophyType = TrophyType.COMMED });
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_commet", TrophyType = TrophyType.Unstoppable });
 			}
 			if (user.Data.Player.TrophyMadePicks.HasValue)
 			{
 				if (user.Data.Player.TrophyMadePicks.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_homework", TrophyType = TrophyType.HOMEWORK });
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_homework", TrophyType = TrophyType.Homework });
 			}
 			if (user.Data.Player.TrophyConsectiveWin2.HasValue)
 			{
 				if (user.Data.Player.TrophyConsectiveWin2.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_astronaut", TrophyType = TrophyType.ASTRONAMUNT });
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_astronaut", TrophyType = TrophyType.Astronant });
 			}
 			if (user.Data.Player.TrophyConsectiveWin3.HasValue)
 			{
 				if (user.Data.Player.TrophyConsectiveWin3.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_octopus", TrophyType = TrophyType.OCTOPUS });
+					ltrophies.Add(new TropyBindingModel { Filename = "trophy_octopus", TrophyType = TrophyType.Octorus });
 			}
 
 			var count = ltrophies.Count;
@@ -176,7 +176,7 @@ namespace ElsaVel.Views
 				return new CustomImage
 				{
 					Source = "trophie_empty",
-					TrophyType = TrophyType.UNKNOWN,
+					TrophyType = TrophyType.Empty,
 					HorizontalOptions = LayoutOptions.CenterAndExpand,
 					WidthRequest = 100
 				};
@@ -186,7 +186,7 @@ namespace ElsaVel.Views
 		private void Trophy_Tapped(object sender, EventArgs e)
 		{
 			var image = sender as CustomImage;
-			if (image.TrophyType != TrophyType.UNKNOWN)
+			if (image.TrophyType != TrophyType.Empty)
 			{
 				_parent.OpenView(new TrophyView(image.TrophyType, this));
 			}

@@ -6,7 +6,6 @@ using FFImageLoading.Forms.Droid;
 using Lottie.Forms.Droid;
 using ElsaVel.Droid.Setup;
 using Plugin.GoogleAnalytics;
-using ElsaVel.View.Base;
 
 namespace ElsaVel.Droid
 {

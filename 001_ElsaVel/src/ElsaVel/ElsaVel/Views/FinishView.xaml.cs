@@ -1,6 +1,5 @@
 using ElsaVel.BusinessLogic.Enums;
 using ElsaVel.Constants;
-using ElsaVel.Models;
 using ElsaVel.Utils;
 using System;
 using Xamarin.Forms;

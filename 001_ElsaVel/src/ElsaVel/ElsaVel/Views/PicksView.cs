@@ -1,16 +1,20 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
-using ElsaVel.Model;
 using ElsaVel.BusinessLogic;
 using ElsaVel.CustomUI;
 
 namespace ElsaVel.Views {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class PicksView : ContentView {
-		public PicksView () {
-			InitializeComponent ();
-		}
+		private RelativeLayout PickWrapper;
+		private BoxView BoxViewFullScreen, ViewTop, ViewBottom, PatchViewTop;
+		private Label LabelRound, LabelDescription, LabelFirstMargin, LabelFirstMarginSymbol, LabelSecondMargin, LabelSecondMarginSymbol,
+			LabelThirdMargin, LabelThirdMarginSymbol, LabelFourMargin, LabelFourMarginSymbol, LabelFifthMargin, LabelFifthMarginSymbol;
+		private CachedImage TeamNameTop, TeamNameBottom;
+		private CustomLabel LabelPoints;
+		private Image LabelVs, ImageSliderButton;
+		private StackLayout MarginPickWrapper;
+		private PanContainer PanContainer;
 
 		private void InitializeComponent () {
 			var sliderGray = Color.FromHex ("#CCCCCC");

@@ -12,7 +12,6 @@ using ElsaVel.BusinessLogic.Storage.Interfaces;
 using ElsaVel.Constants;
 using ElsaVel.CustomUI;
 using ElsaVel.Utils;
-using ElsaVel.ViewModels;
 using Plugin.GoogleAnalytics;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -40,6 +39,7 @@ namespace ElsaVel.Views
         private readonly ITrophyService _trophyService;
         private readonly ISyncService _syncService;
         private readonly IStorageProvider _storageProvider;
+        private readonly IMarginRangeService _marginRangeService;
         private bool isHandleQuestion;
 
         public PicksView()
@@ -54,6 +54,7 @@ namespace ElsaVel.Views
                 _trophyService = scope.Resolve<ITrophyService>();
                 _syncService = scope.Resolve<ISyncService>();
                 _storageProvider = scope.Resolve<IStorageProvider>();
+                _marginRangeService = scope.Resolve<IMarginRangeService>();
             }
 
             SetupEvent();
@@ -71,6 +72,7 @@ namespace ElsaVel.Views
                 _trophyService = scope.Resolve<ITrophyService>();
                 _syncService = scope.Resolve<ISyncService>();
                 _storageProvider = scope.Resolve<IStorageProvider>();
+                _marginRangeService = scope.Resolve<IMarginRangeService>();
             }
 
             SetupEvent();
@@ -204,7 +206,7 @@ namespace ElsaVel.Views
             if(_isMarginChanging)
                 return;
 
-	        await _syncService.ClearLastSyncDate(FeedTypes.GetPersonalData);
+	        await _syncService.ClearLastSyncDate(FeedTypes.Private);
 			if (!_reachability.IsHostReachable())
 			{
 				await Application.Current.MainPage.DisplayAlert("Oops...","Unable to connect to the internet. Please check that wifi or mobile data is enabled.","OK");
@@ -237,7 +239,7 @@ namespace ElsaVel.Views
 			        {
 				        var resultTrophyModel = await _trophyService.CheckUnopenedTrophy();
 
-				        if (resultTrophyModel != TrophyType.None)
+				        if (resultTrophyModel != TrophyType.Empty)
 				        {
 					        GoogleAnalytics.Current.Tracker.SendView($"{personal?.Data?.Player?.Email}{resultTrophyModel.ToString()}-Trophy");
 					        _parent.OpenView(new TrophyView(resultTrophyModel, new PicksResult()));
@@ -273,7 +275,7 @@ namespace ElsaVel.Views
 			        }
 			        var resultTrophyModel = await _trophyService.CheckUnopenedTrophy();
 
-			        if (resultTrophyModel != TrophyType.None)
+			        if (resultTrophyModel != TrophyType.Empty)
 			        {
 				        GoogleAnalytics.Current.Tracker.SendView($"{personal?.Data?.Player?.Email}{resultTrophyModel.ToString()}-Trophy");
 				        _parent.OpenView(new TrophyView(resultTrophyModel, page));
@@ -293,6 +295,21 @@ namespace ElsaVel.Views
         private void PanContainer_OnMarginChanged(object sender, EventArgs e)
         {
 	        RangeChanged(PanContainer.CurrentMarginRange);
+        }
+
+        private void RangeChanged(MarginRange range)
+        {
+            LabelPoints.Text = _marginRangeService.GetMarginRangeName(range, false);
+            var labels = new[] { LabelFirstMargin, LabelSecondMargin, LabelThirdMargin, LabelFourMargin, LabelFifthMargin };
+            var symbols = new[] { LabelFirstMarginSymbol, LabelSecondMarginSymbol, LabelThirdMarginSymbol, LabelFourMarginSymbol, LabelFifthMarginSymbol };
+            for (var i = 0; i < labels.Length; i++)
+                labels[i].Opacity = symbols[i].Opacity = i == range - MarginRange.MarginLeft1 ? 1 : 0.4;
+        }
+
+        private void BoxViewFullScreen_SizeChanged(object sender, EventArgs e)
+        {
+            _width = BoxViewFullScreen.Width;
+            _height = BoxViewFullScreen.Height;
         }
 
         #region Animation
@@ -403,6 +420,23 @@ namespace ElsaVel.Views
             LabelDescription.IsVisible = true;
 
             TeamNameBottom.IsVisible = false;
+            PatchViewTop.IsVisible = false;
+
+            MarginPickWrapper.IsVisible = true;
+        }
+
+        private void SetupTeamB()
+        {
+            ViewTop.IsVisible = false;
+            ViewBottom.IsVisible = false;
+
+            LabelRound.IsVisible = false;
+            LabelVs.IsVisible = false;
+
+            LabelPoints.IsVisible = true;
+            LabelDescription.IsVisible = true;
+
+            TeamNameTop.IsVisible = false;
             PatchViewTop.IsVisible = false;
 
             MarginPickWrapper.IsVisible = true;

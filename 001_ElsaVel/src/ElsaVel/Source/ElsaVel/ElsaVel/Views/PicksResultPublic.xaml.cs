@@ -24,7 +24,6 @@ namespace ElsaVel.Views
         private readonly ITeamService _teamService;
         private readonly ISyncService _syncService;
         private AppModel _appData;
-        private List<MatchModel> _matchList = new List<MatchModel>();
         private int _roundNumber;
 
 		public PicksResultPublic ()
