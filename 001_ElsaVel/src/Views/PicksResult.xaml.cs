@@ -69,7 +69,7 @@ namespace ElsaVel.Views
                 HeaderBg: Color.White,
                 ShortNameBg: Color.FromHex("#45cb5e"),
                 ShortNameColor: Color.White,
-                footer: MainPageFooter.PicksResult);
+                footer: MainPageFooter.Picks);
 
             _appData = _syncService.GetPublicAppData();
             await BindingRound();

@@ -96,7 +96,7 @@ namespace ElsaVel.Views
                 HeaderBg: Color.White,
                 ShortNameBg: Color.FromHex("#45cb5e"),
                 ShortNameColor: Color.White,
-                footer: MainPageFooter.Hide);
+                footer: MainPageFooter.Dashboard);
 
             if (!CheckResult())
             {

@@ -84,7 +84,7 @@ namespace ElsaVel.Views
                 Color.FromHex("#45cb5e"),
                 Color.White,
                 Color.FromHex("#45cb5e"),
-                MainPageFooter.View,
+                MainPageFooter.Leaderboard,
                 null,
                 BackButtonType.Custom,
                 true);

@@ -5,8 +5,6 @@ namespace ElsaVel.BusinessLogic.Enums
         Dashboard,
         Picks,
         Leaderboard,
-        PicksResult,
-        View,
         TEAM_QUESTION,
         Hide,
         None,
