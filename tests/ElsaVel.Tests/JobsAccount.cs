@@ -1,0 +1,79 @@
+// Jobs 1-4 of the app: start, log in, fixtures without an account, forgot password.
+using System;
+using ElsaVel.Views;
+using Xunit;
+
+namespace ElsaVel.Tests
+{
+    public class JobsAccount : JobTests
+    {
+        public JobsAccount(ServerFixture server) : base(server)
+        {
+        }
+
+        [Fact]
+        public void Job1_StartOpensTheLogInPage()
+        {
+            Assert.IsType<LoginPage>(Top);
+            Assert.Contains("LOG IN", Screen);
+        }
+
+        [Fact]
+        public void Job2_LogIn_AlertsThenOpensTheDashboard()
+        {
+            var email = NewPlayer("Zoe", "Park");
+
+            Tap("ButtonLogin");
+            Assert.Contains("Please fill all fields", Alerts);
+
+            LogIn(email, "wrong-password");
+            Assert.Contains("[Oops...]", Alerts);
+            Assert.IsType<LoginPage>(Top);
+
+            Environment.SetEnvironmentVariable("ELSAVEL_SERVER", "http://127.0.0.1:1");
+            Tap("ButtonLogin");
+            Assert.Contains("Unable to connect to the internet", Alerts);
+            Environment.SetEnvironmentVariable("ELSAVEL_SERVER", Server.Url);
+
+            LogIn(email);
+            Assert.IsType<MainPage>(Top);
+            Assert.Contains("DashboardView", Screen);
+            Assert.Contains("\"ZOE\"", Screen);
+        }
+
+        [Fact]
+        public void Job3_FixturesShowRoundsAndScores_BackReturnsToLogIn()
+        {
+            Tap("ButtonFixtures");
+            Assert.IsType<MainPublicPage>(Top);
+            var current = Screen;
+            Assert.Contains("PicksResultPublic", current);
+            Assert.Contains("\"5\"", current);
+
+            Tap("ImageLeftArrow");
+            Tap("ImageLeftArrow");
+            var past = Screen;
+            Assert.NotEqual(current, past);
+            Assert.Contains("TIGERS", past.ToUpperInvariant());
+
+            Tap("BackButtonImageWrapper");
+            Assert.IsType<LoginPage>(Top);
+        }
+
+        [Fact]
+        public void Job4_ForgotPassword_InvalidEmailAlerts_KnownEmailThanks()
+        {
+            var email = NewPlayer();
+            Tap("LabelForgot");
+            Assert.IsType<ForgotPasswordPage>(Top);
+
+            Type("EntryEmail", "not-an-email");
+            Tap("ButtonForgot");
+            Assert.Contains("Please enter a valid Email", Alerts);
+
+            Type("EntryEmail", email);
+            Tap("ButtonForgot");
+            Assert.IsType<ThanksPage>(Top);
+        }
+    }
+}
