@@ -20,7 +20,7 @@ namespace ElsaVel.Tests
 {
     public class ServerFixture : IDisposable
     {
-        public readonly WebApplication App = Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+        public readonly WebApplication App = Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default", "Warning" });
         public readonly Store Store;
         public readonly string Url;
 
