@@ -1,5 +1,6 @@
 // Jobs 1-4 of the app: start, log in, fixtures without an account, forgot password.
 using System;
+using System.Linq;
 using ElsaVel.Views;
 using Xunit;
 
@@ -53,8 +54,10 @@ namespace ElsaVel.Tests
             Tap("ImageLeftArrow");
             Tap("ImageLeftArrow");
             var past = Screen;
+            var first = Server.Store.OrderedRounds.First().Matches[0];
             Assert.NotEqual(current, past);
-            Assert.Contains("TIGERS", past.ToUpperInvariant());
+            Assert.Contains($"\"{first.Team1Score}\"", past);
+            Assert.Contains($"\"{first.Team2Score}\"", past);
 
             Tap("BackButtonImageWrapper");
             Assert.IsType<LoginPage>(Top);
