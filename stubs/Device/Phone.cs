@@ -284,7 +284,7 @@ namespace DeviceHost
 
         static void Print(Element element, int depth, Dictionary<Element, string> names, StringBuilder text)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0))
             {
                 return;
             }

@@ -56,8 +56,7 @@ namespace ElsaVel.Tests
             var past = Screen;
             var first = Server.Store.OrderedRounds.First().Matches[0];
             Assert.NotEqual(current, past);
-            Assert.Contains($"\"{first.Team1Score}\"", past);
-            Assert.Contains($"\"{first.Team2Score}\"", past);
+            Assert.Contains($"\"{Math.Max(first.Team1Score.Value, first.Team2Score.Value)}\"", past);
 
             Tap("BackButtonImageWrapper");
             Assert.IsType<LoginPage>(Top);
