@@ -189,11 +189,7 @@ namespace DeviceHost
 
         static Page Top()
         {
-            var page = Application.Current?.MainPage;
-            if (page != null && page.Navigation.ModalStack.Count > 0)
-            {
-                page = page.Navigation.ModalStack.Last();
-            }
+            var page = Application.Current?.TopPage;
             while (page is NavigationPage navigation && navigation.CurrentPage != null)
             {
                 page = navigation.CurrentPage;
