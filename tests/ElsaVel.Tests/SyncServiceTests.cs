@@ -1,10 +1,16 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
+using Autofac;
 using ElsaVel.BusinessLogic.Enums;
 using ElsaVel.BusinessLogic.Http;
+using ElsaVel.BusinessLogic.Http.Interfaces;
 using ElsaVel.BusinessLogic.Models.Response;
 using ElsaVel.BusinessLogic.Services;
+using ElsaVel.BusinessLogic.Setup;
+using ElsaVel.Droid.Services;
+using ElsaVel.Droid.Setup;
 using Xunit;
 using App = Xamarin.Forms.Application;
 
@@ -60,6 +66,39 @@ namespace ElsaVel.Tests
 
             Assert.Equal(email, (await sync.SyncPersonalAppData(null, true)).Data.Player.Email);
             Assert.True(Resolve<IUserService>().IsLogin());
+        }
+
+        // A caller whose connection drops half-way, as a plain HttpClient throws.
+        class DroppedCaller : IHttpCaller
+        {
+            public Task<string> Call(string url) => throw new HttpRequestException("connection reset");
+
+            public Task<GenericResponse> Post<T>(string url, T obj, string token) => throw new HttpRequestException("connection reset");
+
+            public Task<string> Download(string url) => throw new HttpRequestException("connection reset");
+        }
+
+        // A sync that throws must not stay marked running: every later sync would wait for it for ever.
+        [Fact]
+        public async Task FailedSync_DoesNotBlockLaterSyncs()
+        {
+            await LogInNewPlayer();
+            var builder = new ContainerBuilder();
+            builder.RegisterType<Reachability>().As<IReachability>();
+            builder.RegisterType<UserService>().As<IUserService>();
+            builder.RegisterType<DroppedCaller>().As<IHttpCaller>();
+            AppContainer.Container = builder.Build();
+            var dropped = new SyncService();
+            AppSetup.Setup();
+            await Assert.ThrowsAsync<HttpRequestException>(() => dropped.SyncPublicAppData());
+            await Assert.ThrowsAsync<HttpRequestException>(() => dropped.SyncPersonalAppData(null, true));
+
+            var sync = Resolve<ISyncService>();
+            var publicSync = sync.SyncPublicAppData();
+            Assert.Same(publicSync, await Task.WhenAny(publicSync, Task.Delay(10000)));
+            var personalSync = sync.SyncPersonalAppData(null, true);
+            Assert.Same(personalSync, await Task.WhenAny(personalSync, Task.Delay(10000)));
+            Assert.NotNull(await personalSync);
         }
 
         // Round 2's result was published 72 hours before the server started.

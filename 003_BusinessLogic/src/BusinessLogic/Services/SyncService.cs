@@ -53,51 +53,56 @@ namespace ElsaVel.BusinessLogic.Services
             }
 
             IsPublicSyncing = true;
-
-            //reset all lastsync date
-            await SetLastSyncDate(null);
-
-            await SetLastSyncDate(FeedTypes.Public);
-
-            if (_reachability.IsHostReachable(null))
+            try
             {
-                var webAppUri = "https://tipping-storage.example/feed/match.json";
+                //reset all lastsync date
+                await SetLastSyncDate(null);
+
+                await SetLastSyncDate(FeedTypes.Public);
+
+                if (_reachability.IsHostReachable(null))
+                {
+                    var webAppUri = "https://tipping-storage.example/feed/match.json";
  
-                var json = await _httpCaller.Call(webAppUri);
+                    var json = await _httpCaller.Call(webAppUri);
 
-                var model = JsonConvert.DeserializeObject<AppModel>(json);
+                    var model = JsonConvert.DeserializeObject<AppModel>(json);
 
-                if (!string.IsNullOrEmpty(model.DashboardImageUrl))
-                {
-                    model.DashboardImageUrlOnDevice = await _httpCaller.Download(model.DashboardImageUrl);
-                }
-
-                foreach (var team in model.Teams)
-                {
-
-                    if (string.IsNullOrEmpty(team.TitleImagePathOnDevice))
+                    if (!string.IsNullOrEmpty(model.DashboardImageUrl))
                     {
-                        team.TitleImagePathOnDevice = await _httpCaller.Download("https://tipping-storage.example/feed/" + "TeamImage_" + team.Id + ".png");
-                    }
-                }
-
-                foreach (var round in model.MatchRounds)
-                {
-                    if (string.IsNullOrEmpty(round.ZallanexQuestionChoice1OnDevice))
-                    {
-                        round.ZallanexQuestionChoice1OnDevice = await _httpCaller.Download("https://tipping-storage.example/feed/" + "QuestionChoice_" + round.Id + "_A.png");
+                        model.DashboardImageUrlOnDevice = await _httpCaller.Download(model.DashboardImageUrl);
                     }
 
-                    if (string.IsNullOrEmpty(round.ZallanexQuestionChoice2OnDevice))
+                    foreach (var team in model.Teams)
                     {
-                        round.ZallanexQuestionChoice2OnDevice = await _httpCaller.Download("https://tipping-storage.example/feed/" + "QuestionChoice_" + round.Id + "_B.png");
-                    }
-                }
 
-                App.Current.Properties["AppModelKey"] = JsonConvert.SerializeObject(model);
-                await App.Current.SavePropertiesAsync();
+                        if (string.IsNullOrEmpty(team.TitleImagePathOnDevice))
+                        {
+                            team.TitleImagePathOnDevice = await _httpCaller.Download("https://tipping-storage.example/feed/" + "TeamImage_" + team.Id + ".png");
+                        }
+                    }
+
+                    foreach (var round in model.MatchRounds)
+                    {
+                        if (string.IsNullOrEmpty(round.ZallanexQuestionChoice1OnDevice))
+                        {
+                            round.ZallanexQuestionChoice1OnDevice = await _httpCaller.Download("https://tipping-storage.example/feed/" + "QuestionChoice_" + round.Id + "_A.png");
+                        }
+
+                        if (string.IsNullOrEmpty(round.ZallanexQuestionChoice2OnDevice))
+                        {
+                            round.ZallanexQuestionChoice2OnDevice = await _httpCaller.Download("https://tipping-storage.example/feed/" + "QuestionChoice_" + round.Id + "_B.png");
+                        }
+                    }
+
+                    App.Current.Properties["AppModelKey"] = JsonConvert.SerializeObject(model);
+                    await App.Current.SavePropertiesAsync();
+                }
             }
-            IsPublicSyncing = false;
+            finally
+            {
+                IsPublicSyncing = false;
+            }
             return GetPublicAppData();
         }
 
@@ -132,35 +137,39 @@ namespace ElsaVel.BusinessLogic.Services
             }
 
             IsPersonSyncing = true;
-
-            //reset all lastsync date
-            await SetLastSyncDate(null);
-
-            await SetLastSyncDate(FeedTypes.Private);
-
-            if (_reachability.IsHostReachable(null))
+            try
             {
-                var picksUri = "https://tipping-api.example/api/player/getdata";
-                var req = new PickListRequest()
-                {
-                    RoundId = null
-                };
+                //reset all lastsync date
+                await SetLastSyncDate(null);
 
-                var response = await _httpCaller.Post(picksUri, req, _userService.GetLoginResponse()?.Data);
-                if (response?.Success == true)
+                await SetLastSyncDate(FeedTypes.Private);
+
+                if (_reachability.IsHostReachable(null))
                 {
-                    App.Current.Properties["PicksKey"] = response.Message;
-                    await App.Current.SavePropertiesAsync();
-                    IsPersonSyncing = false;
-                    return GetPersonalAppData();
-                }
-                else
-                {
-                    _userService.Logout();
+                    var picksUri = "https://tipping-api.example/api/player/getdata";
+                    var req = new PickListRequest()
+                    {
+                        RoundId = null
+                    };
+
+                    var response = await _httpCaller.Post(picksUri, req, _userService.GetLoginResponse()?.Data);
+                    if (response?.Success == true)
+                    {
+                        App.Current.Properties["PicksKey"] = response.Message;
+                        await App.Current.SavePropertiesAsync();
+                        return GetPersonalAppData();
+                    }
+                    else
+                    {
+                        _userService.Logout();
+                    }
                 }
             }
+            finally
+            {
+                IsPersonSyncing = false;
+            }
 
-            IsPersonSyncing = false;
             return GetPersonalAppData();
         }
 
