@@ -1,5 +1,6 @@
 // The job tests' driver: the app started through MainActivity on the device stand-in, against the in-process server stand-in, used as a person would.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -59,6 +60,9 @@ namespace ElsaVel.Tests
             Type("EntryPassword", password);
             Tap("ButtonLogin");
         }
+
+        // The element and all inside it.
+        protected static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
 
         // Every test ends with no unhandled exception in the app's main loop.
         public void Dispose()

@@ -155,7 +155,5 @@ namespace ElsaVel.Tests
             });
             Assert.True(MainLoop.WaitIdle(DeviceHost.Phone.IdleTimeout));
         }
-
-        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
     }
 }

@@ -2,7 +2,9 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using ElsaVel.UIModel;
+using ElsaVel.Views;
 using TippingServer;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ElsaVel.Tests
@@ -126,6 +128,19 @@ namespace ElsaVel.Tests
             Assert.Contains("PicksResultCurrent", Screen);
             Assert.Matches("RoundWrapper\\s+Label \"1\"\\s+Label \"2\"\\s+Label \"3\"\\s+Label \"4\"\\s+Label \"5\"", Screen);
             Assert.Equal(3, Regex.Matches(Screen, "\"PICK\"").Count);
+
+            // Scrolled down, the rows stay put when the list's size changes; new rows start at the top.
+            var page = Top;
+            MainLoop.Invoke(() =>
+            {
+                var rows = All(page).OfType<PicksResultCurrent>().Single().FindByName<ListView>("TeamWrapper");
+                var items = rows.ItemsSource.Cast<object>().ToList();
+                rows.ScrollTo(items.Last(), ScrollToPosition.End, false);
+                rows.HeightRequest = 300;
+                Assert.Same(items.Last(), rows.ScrolledToItem);
+                rows.ItemsSource = items.ToList();
+                Assert.Same(items.First(), rows.ScrolledToItem);
+            });
 
             Tap("PICK");
             Assert.Contains("LabelRound \"ROUND 3\"", Screen);

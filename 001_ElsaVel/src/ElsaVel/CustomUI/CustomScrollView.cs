@@ -83,7 +83,7 @@ namespace ElsaVel.CustomUI
 
             if (oldRound != Round)
             {
-                dosomething(this, null);
+                dosomething?.Invoke(this, null);
             }
 
             if (x == 0) x = 1;//fixed strange issues in round1.

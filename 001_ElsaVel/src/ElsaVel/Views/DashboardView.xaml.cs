@@ -73,7 +73,7 @@ namespace ElsaVel.Views
             }
 
             _currentRound = _roundService.GetCurrentRound();
-            _personal = await _syncService.SyncPersonalAppData(_currentRound.Id, true);
+            _personal = await _syncService.SyncPersonalAppData(_currentRound?.Id, true);
 
             if (!_userService.IsLogin())
             {

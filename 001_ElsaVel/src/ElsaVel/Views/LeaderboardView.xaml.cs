@@ -62,7 +62,7 @@ namespace ElsaVel.Views
 
             if (_personal == null || outOfDate)
             {
-                _personal = await _syncService.SyncPersonalAppData(_currentRound.Id, false);
+                _personal = await _syncService.SyncPersonalAppData(_currentRound?.Id, false);
             }
 
             if (!_userService.IsLogin())

@@ -3,6 +3,7 @@ using ElsaVel.Constants;
 using System;
 using System.Linq;
 using System.Collections;
+using System.ComponentModel;
 using Autofac;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -31,9 +32,9 @@ namespace ElsaVel.Views
 
         }
 
-	    private void TeamWrapper_PropertyChanged(object sender, EventArgs e)
+	    private void TeamWrapper_PropertyChanged(object sender, PropertyChangedEventArgs e)
 	    {
-            if (TeamWrapper.ItemsSource != null)
+            if (e.PropertyName == ListView.ItemsSourceProperty.PropertyName && TeamWrapper.ItemsSource != null)
 	        {
 	            TeamWrapper.ScrollTo((TeamWrapper.ItemsSource.Cast<object>().FirstOrDefault()), ScrollToPosition.Start, true);
 	        }

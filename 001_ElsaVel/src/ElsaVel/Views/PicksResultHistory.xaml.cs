@@ -2,6 +2,7 @@ using ElsaVel.Constants;
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.ComponentModel;
 using System.Linq;
 using Xamarin.Forms;
 
@@ -16,9 +17,9 @@ namespace ElsaVel.Views
             TeamWrapper.PropertyChanged += TeamWrapper_PropertyChanged;
         }
 
-        private void TeamWrapper_PropertyChanged(object sender, EventArgs e)
+        private void TeamWrapper_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-             if (TeamWrapper.ItemsSource != null)
+             if (e.PropertyName == ListView.ItemsSourceProperty.PropertyName && TeamWrapper.ItemsSource != null)
             {
                 TeamWrapper.ScrollTo(TeamWrapper.ItemsSource.Cast<object>().FirstOrDefault(), ScrollToPosition.Start, true);
             }

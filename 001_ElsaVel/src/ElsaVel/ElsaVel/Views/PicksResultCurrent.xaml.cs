@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Linq;
 using Autofac;
 using ElsaVel.BusinessLogic;
@@ -31,9 +32,9 @@ namespace ElsaVel.Views
             TeamWrapper.PropertyChanged += TeamWrapper_PropertyChanged;
         }
 
-        void TeamWrapper_PropertyChanged(object sender, EventArgs e)
+        void TeamWrapper_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (TeamWrapper.ItemsSource != null)
+            if (e.PropertyName == ListView.ItemsSourceProperty.PropertyName && TeamWrapper.ItemsSource != null)
             {
                 TeamWrapper.ScrollTo(TeamWrapper.ItemsSource.Cast<object>().FirstOrDefault(), ScrollToPosition.Start, true);
             }

@@ -46,7 +46,7 @@ namespace ElsaVel
         protected override async void OnAppearing()
         {
             var currentRound = _roundService.GetCurrentRound();
-            var data = await _syncService.SyncPersonalAppData(currentRound.Id, true);
+            var data = await _syncService.SyncPersonalAppData(currentRound?.Id, true);
 
             if (!_userService.IsLogin())
             {
