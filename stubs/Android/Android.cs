@@ -1,6 +1,7 @@
-// Stand-in for the Android device (Mono.Android): the activity, its attribute, bundle and display metrics MainActivity uses.
+// Stand-in for the Android device (Mono.Android): the activity, its attribute, bundle and display metrics MainActivity uses, and the app's assets.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Android.Content.Res;
 using Android.OS;
 
@@ -38,6 +39,19 @@ namespace Android.App
             OnCreate(savedInstanceState);
         }
     }
+
+    public class Application
+    {
+        public static Content.Context Context { get; } = new Content.Context();
+    }
+}
+
+namespace Android.Content
+{
+    public class Context
+    {
+        public AssetManager Assets { get; } = new AssetManager();
+    }
 }
 
 namespace Android.Content.PM
@@ -59,6 +73,15 @@ namespace Android.Content.PM
 
 namespace Android.Content.Res
 {
+    // The files the app ships under Assets/: this device's package is the app's build output.
+    public class AssetManager
+    {
+        public Stream Open(string fileName)
+        {
+            return File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", fileName));
+        }
+    }
+
     public class Resources
     {
         public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics();

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using ElsaVel.Droid.Services;
 using ElsaVel.Interfaces;
@@ -11,12 +10,15 @@ namespace ElsaVel.Droid.Services
     {
         public string Get()
         {
-            return Path.Combine(AppContext.BaseDirectory, "Assets") + Path.DirectorySeparatorChar;
+            return "file:///android_asset/";
         }
 
         public string GetTemplate(string fileName)
         {
-            return File.ReadAllText(Path.Combine(Get(), fileName));
+            using (var reader = new StreamReader(Android.App.Application.Context.Assets.Open(fileName)))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 }
