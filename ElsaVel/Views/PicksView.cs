@@ -1,243 +1,446 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using FFImageLoading.Forms;
+using System;
+using System.Linq;
+using Autofac;
+using FFImageLoading;
 using ElsaVel.BusinessLogic;
+using ElsaVel.BusinessLogic.Enums;
+using ElsaVel.BusinessLogic.Http.Interfaces;
+using ElsaVel.BusinessLogic.Models;
+using ElsaVel.BusinessLogic.Services;
+using ElsaVel.BusinessLogic.Setup;
+using ElsaVel.BusinessLogic.Storage.Interfaces;
+using ElsaVel.Constants;
 using ElsaVel.CustomUI;
+using ElsaVel.Utils;
+using Plugin.GoogleAnalytics;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Xaml;
 
-namespace ElsaVel.Views {
-	public partial class PicksView : ContentView {
-		private RelativeLayout PickWrapper;
-		private BoxView BoxViewFullScreen, ViewTop, ViewBottom, PatchViewTop;
-		private Label LabelRound, LabelDescription, LabelFirstMargin, LabelFirstMarginSymbol, LabelSecondMargin, LabelSecondMarginSymbol,
-			LabelThirdMargin, LabelThirdMarginSymbol, LabelFourMargin, LabelFourMarginSymbol, LabelFifthMargin, LabelFifthMarginSymbol;
-		private CachedImage TeamNameTop, TeamNameBottom;
-		private CustomLabel LabelPoints;
-		private Image LabelVs, ImageSliderButton;
-		private StackLayout MarginPickWrapper;
-		private PanContainer PanContainer;
+namespace ElsaVel.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PicksView : ContentView
+    {
+        private double _width;
+        private double _height;
+        private double _angle = 0;
+        private MatchRound _currentRound;
+        private Match _match;
+        private RoundStatus _roundStatus;
+        private int _pickedTeamId;
+        private MainPage _parent;
+        private Team team1;
+        private Team team2;
+        private bool _isMarginChanging;
+        private readonly IReachability _reachability;
+        private readonly IRoundService _roundService;
+        private readonly ITeamService _teamService;
+        private readonly ITrophyService _trophyService;
+        private readonly ISyncService _syncService;
+        private readonly IStorageProvider _storageProvider;
+        private readonly IMarginRangeService _marginRangeService;
+        private bool isHandleQuestion;
 
-		private void InitializeComponent () {
-			var sliderGray = Color.FromHex ("#CCCCCC");
+        public PicksView()
+        {
+            InitializeComponent();
+            BindingContext = new BindableProperties();
+            using (var scope = AppContainer.Container.BeginLifetimeScope())
+            {
+                _reachability = scope.Resolve<IReachability>();
+                _roundService = scope.Resolve<IRoundService>();
+                _teamService = scope.Resolve<ITeamService>();
+                _trophyService = scope.Resolve<ITrophyService>();
+                _syncService = scope.Resolve<ISyncService>();
+                _storageProvider = scope.Resolve<IStorageProvider>();
+                _marginRangeService = scope.Resolve<IMarginRangeService>();
+            }
 
-			PickWrapper = new RelativeLayout {
-				VerticalOptions = LayoutOptions.FillAndExpand,
-				HorizontalOptions = LayoutOptions.FillAndExpand
-			};
+            SetupEvent();
+        }
 
-			BoxViewFullScreen = new BoxView { BackgroundColor = Color.Purple };
-			PickWrapper.Children.Add (BoxViewFullScreen,
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height));
+        public PicksView(MatchRound round)
+        {
+            InitializeComponent();
+            BindingContext = new BindableProperties();
+            using (var scope = AppContainer.Container.BeginLifetimeScope())
+            {
+                _reachability = scope.Resolve<IReachability>();
+                _roundService = scope.Resolve<IRoundService>();
+                _teamService = scope.Resolve<ITeamService>();
+                _trophyService = scope.Resolve<ITrophyService>();
+                _syncService = scope.Resolve<ISyncService>();
+                _storageProvider = scope.Resolve<IStorageProvider>();
+                _marginRangeService = scope.Resolve<IMarginRangeService>();
+            }
 
-			ViewTop = new BoxView { BackgroundColor = Color.Red };
-			PickWrapper.Children.Add (ViewTop,
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height));
+            SetupEvent();
+            _currentRound = round;
+        }
 
-			ViewBottom = new BoxView { BackgroundColor = Color.Blue };
-			PickWrapper.Children.Add (ViewBottom,
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height));
+        protected override void OnParentSet()
+        {
+	        base.OnParentSet();
 
-			LabelRound = new Label {
-				Text = "ROUND 9",
-				TextColor = Color.White,
-				FontSize = 16,
-				VerticalOptions = LayoutOptions.Start,
-				HorizontalOptions = LayoutOptions.Center,
-				HorizontalTextAlignment = TextAlignment.Center
-			};
-			LabelRound.SetBinding (Label.FontFamilyProperty, "Fonts.BrandonGrotesqueBold");
-			PickWrapper.Children.Add (LabelRound,
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.06),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width));
+	        InitPage();
+        }
 
-			TeamNameTop = new CachedImage { Aspect = Aspect.AspectFit };
-			PickWrapper.Children.Add (TeamNameTop,
-				xConstraint: Constraint.RelativeToParent (parent => parent.Width * 0.015),
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.112),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.3));
+        public void InitPage()
+        {
+	        if (Parent == null)
+		        return;
 
-			LabelPoints = new CustomLabel {
-				TranslationY = 15,
-				Margin = new Thickness (0, -30, 0, -30),
-				LineHeight = 20,
-				IsVisible = false,
-				Text = "DRAW",
-				TextColor = Color.White,
-				FontSize = 116,
-				VerticalOptions = LayoutOptions.Start,
-				HorizontalOptions = LayoutOptions.Center,
-				HorizontalTextAlignment = TextAlignment.Center
-			};
-			LabelPoints.SetBinding (Label.FontFamilyProperty, "Fonts.BrandonGrotesqueBlack");
-			var pointsLayout = new StackLayout {
-				Padding = new Thickness (10),
-				Spacing = 0,
-				Children = { LabelPoints }
-			};
-			PickWrapper.Children.Add (pointsLayout,
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.15),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width));
+	        _parent = this.FindParentElement<MainPage>();
+            
+	        var data = _syncService.GetPublicAppData();
+	        LabelSecondMargin.Text = $"1-{data.ScoreRange1}";
+	        LabelThirdMargin.Text = $"{data.ScoreRange1 + 1}-{data.ScoreRange2}";
+	        LabelFourMargin.Text = $"{data.ScoreRange2 + 1}-{data.ScoreRange3}";
+	        LabelFifthMargin.Text = $"{data.ScoreRange3 + 1}+";
 
-			LabelDescription = new Label {
-				IsVisible = false,
-				Text = "CHOOSE MARGIN OR DRAW",
-				TextColor = Color.White,
-				FontSize = 15,
-				VerticalOptions = LayoutOptions.Start,
-				HorizontalOptions = LayoutOptions.Center,
-				HorizontalTextAlignment = TextAlignment.Center
-			};
-			LabelDescription.SetBinding (Label.FontFamilyProperty, "Fonts.BrandonGrotesqueBold");
-			var descriptionLayout = new StackLayout {
-				Padding = new Thickness (10),
-				Spacing = 0,
-				Children = { LabelDescription }
-			};
-			PickWrapper.Children.Add (descriptionLayout,
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.5),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width));
+	        if (_currentRound == null)
+            {
+                _currentRound = _roundService.GetCurrentRound();
+            }
+	        var editMatch = _roundService.GetEditMatch();
+			// Edit selection of current round
+            if (editMatch != null)
+            {
+                _match = editMatch.Match;
+                var roundId = _roundService.GetRoundIdByMatchId(_match.Id);
+                _currentRound = _roundService.GetRoundByMatchId(_match.Id);
+                _roundStatus = _roundService.GetLocalRoundStatus(roundId);
 
-			TeamNameBottom = new CachedImage { Aspect = Aspect.AspectFit };
-			PickWrapper.Children.Add (TeamNameBottom,
-				xConstraint: Constraint.RelativeToParent (parent => parent.Width * 0.015),
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.669),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.3));
+                LabelRound.Text = $"ROUND {_roundService.GetRoundNumberById(roundId)}";
+            }
+            else // Choose first remaining match of current round
+            {
+                if (_currentRound == null)
+                    return;
+                _roundStatus = _roundService.GetLocalRoundStatus(_currentRound.Id);
 
-			LabelVs = new Image {
-				Source = "icon_vs",
-				HeightRequest = 61,
-				WidthRequest = 61
-			};
-			PickWrapper.Children.Add (LabelVs,
-				xConstraint: Constraint.RelativeToParent (parent => parent.Width * 0.42),
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.45));
+                var matchId = _roundStatus.MatchStatuses.First(m => !m.IsPicked).Id;
+                _match = _currentRound.Matches.FirstOrDefault(m => m.Id == matchId);
+                if (_match == null)
+                {
+                    _roundStatus = _roundService.InitRoundStatus(_currentRound.Id);
+                    matchId = _roundStatus.MatchStatuses.First(m => !m.IsPicked).Id;
+                    _match = _currentRound.Matches.FirstOrDefault(m => m.Id == matchId);
+                }
 
-			MarginPickWrapper = new StackLayout {
-				IsVisible = false,
-				Spacing = 0
-			};
+                LabelRound.Text = $"ROUND {_roundService.GetRoundNumberById(_currentRound.Id)}";
+            }
+	        if (_currentRound.Matches.Any(m => m.Id == _match.Id))
+	        {
+		        if (_roundStatus.MatchStatuses.Count(m => !m.IsPicked) == 1 && !_roundStatus.IsQuestionPicked)
+		        {
+			        isHandleQuestion = true;
+		        }
+	        }
+            team1 = _teamService.GetTeamById(_match.Team1);
+            team2 = _teamService.GetTeamById(_match.Team2);
+	        if (isHandleQuestion)
+	        {
+		        team1 = new Team
+		        {
+			        Name = this._currentRound.ZallanexQuestionChoice1 ?? "",
+					TitleImagePathOnDevice = _currentRound.ZallanexQuestionChoice1OnDevice,
+			        Colour = "#45cb5e"
+		        };
+		        team2 = new Team
+		        {
+			        Name = this._currentRound.ZallanexQuestionChoice2 ?? "",
+					TitleImagePathOnDevice = _currentRound.ZallanexQuestionChoice2OnDevice,
+					Colour = "#2fad46"
+		        };
+		        LabelRound.Text = _currentRound.ZallanexQuestion;
+	        }
 
-			LabelFirstMargin = CreateOptionLabel ("DRAW", 20, "Fonts.BrandonGrotesqueBlack", 1);
-			LabelFirstMargin.VerticalOptions = LayoutOptions.Start;
-			LabelFirstMarginSymbol = CreateOptionLabel ("|", 15, "Fonts.BrandonGrotesqueMedium", 1);
-			LabelFirstMarginSymbol.VerticalOptions = LayoutOptions.CenterAndExpand;
+            _parent.SetNavigation(false, Color.FromHex(team1.Colour), Color.White, Color.FromHex(team1.Colour),
+                MainPageFooter.Picks);
 
-			LabelSecondMargin = CreateOptionLabel ("1-10", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelSecondMarginSymbol = CreateOptionLabel ("|", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelThirdMargin = CreateOptionLabel ("11-20", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelThirdMarginSymbol = CreateOptionLabel ("|", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelFourMargin = CreateOptionLabel ("21-30", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelFourMarginSymbol = CreateOptionLabel ("|", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelFifthMargin = CreateOptionLabel ("31+", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
-			LabelFifthMarginSymbol = CreateOptionLabel ("|", 15, "Fonts.BrandonGrotesqueMedium", 0.4);
+			ViewTop.BackgroundColor = Color.FromHex(team1.Colour);
+            ViewBottom.BackgroundColor = Color.FromHex(team2.Colour);
 
-			var marginOptions = new StackLayout {
-				Orientation = StackOrientation.Horizontal,
-				Children = {
-					new StackLayout {
-						HorizontalOptions = LayoutOptions.FillAndExpand,
-						TranslationY = -10,
-						Children = { LabelFirstMargin, LabelFirstMarginSymbol }
-					},
-					new StackLayout {
-						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Children = { LabelSecondMargin, LabelSecondMarginSymbol }
-					},
-					new StackLayout {
-						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Children = { LabelThirdMargin, LabelThirdMarginSymbol }
-					},
-					new StackLayout {
-						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Children = { LabelFourMargin, LabelFourMarginSymbol }
-					},
-					new StackLayout {
-						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Children = { LabelFifthMargin, LabelFifthMarginSymbol }
-					}
-				}
-			};
-			MarginPickWrapper.Children.Add (marginOptions);
+            TeamNameTop.Source = _storageProvider.GetPersonalPath(team1.TitleImagePathOnDevice);
+			
+            TeamNameBottom.Source = _storageProvider.GetPersonalPath(team2.TitleImagePathOnDevice);
+        }
 
-			var sliderLayout = new RelativeLayout { BackgroundColor = Color.White };
+        private void SetupEvent()
+        {
+            BoxViewFullScreen.SizeChanged += BoxViewFullScreen_SizeChanged;
 
-			var sliderTrack = new BoxView {
-				BackgroundColor = sliderGray,
-				HeightRequest = 3
-			};
-			sliderLayout.Children.Add (sliderTrack,
-				xConstraint: Constraint.RelativeToParent (parent => parent.Width * 0.05),
-				yConstraint: Constraint.Constant (24),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width * 0.9));
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += (sender, args) =>
+            {
+                var color = Color.FromHex(team1.Colour);
+                
+                _parent.SetNavigation(true, color, Color.White, color, MainPageFooter.Picks, new PicksView(_currentRound));
+	            PanContainer.SliderButtonColor = color;
+                ViewTop_Clicked();
+            };
 
-			ImageSliderButton = new Image {
-				Source = "slider_button",
-				BackgroundColor = sliderGray,
-				HeightRequest = 50,
-				WidthRequest = 50,
-				HorizontalOptions = LayoutOptions.Center
-			};
+            var tapBottom = new TapGestureRecognizer();
+            tapBottom.Tapped += (sender, args) =>
+            {
+                var color = Color.FromHex(team2.Colour);
+                
+                _parent.SetNavigation(true, color, Color.White, color, MainPageFooter.Picks, new PicksView(_currentRound));
+	            PanContainer.SliderButtonColor = color;
+                ViewBottom_Clicked();
+            };
+            ViewTop.GestureRecognizers.Add(tap);
+            ViewBottom.GestureRecognizers.Add(tapBottom);
 
-			var nextLabel = new Label {
-				Text = "NEXT",
-				IsVisible = false,
-				TextColor = Color.White,
-				FontSize = 11,
-				BackgroundColor = sliderGray,
-				Margin = new Thickness (0, -33, 0, 0),
-				HorizontalOptions = LayoutOptions.Center
-			};
-			nextLabel.SetBinding (Label.FontFamilyProperty, "Fonts.BrandonGrotesqueBlack");
+            TeamNameTop.GestureRecognizers.Add(tap);
+            TeamNameBottom.GestureRecognizers.Add(tapBottom);
 
-			var sliderStack = new StackLayout {
-				Spacing = 0,
-				Children = {
-					new Image {
-						Source = "pickscore_round",
-						HeightRequest = 23
-					},
-					ImageSliderButton,
-					nextLabel
-				}
-			};
-			sliderStack.SetValue (RelativeLayout.YConstraintProperty, Constraint.Constant (-23));
+			PanContainer.OnMarginChanged += PanContainer_OnMarginChanged;
+            PanContainer.OnSliderConfirmed += PanContainer_OnSliderConfirmed;
+        }
 
-			PanContainer = new PanContainer {
-				Margin = new Thickness (-53, -21, 0, 0),
-				Content = sliderStack
-			};
-			sliderLayout.Children.Add (PanContainer,
-				xConstraint: Constraint.RelativeToParent (parent => parent.Width * 0.05));
+        private async void PanContainer_OnSliderConfirmed(object sender, EventArgs e)
+        {
+            if(_isMarginChanging)
+                return;
 
-			MarginPickWrapper.Children.Add (sliderLayout);
-			PickWrapper.Children.Add (MarginPickWrapper,
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.7),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.3 + 1));
+	        await _syncService.ClearLastSyncDate(FeedTypes.Private);
+			if (!_reachability.IsHostReachable())
+			{
+				await Application.Current.MainPage.DisplayAlert("Oops...","Unable to connect to the internet. Please check that wifi or mobile data is enabled.","OK");
+				return;
+			}
+			_isMarginChanging = true;
+	        var range = PanContainer.CurrentMarginRange;
 
-			PatchViewTop = new BoxView { BackgroundColor = Color.White };
-			PickWrapper.Children.Add (PatchViewTop,
-				yConstraint: Constraint.RelativeToParent (parent => parent.Height * -0.5),
-				widthConstraint: Constraint.RelativeToParent (parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent (parent => parent.Height * 0.5));
+	        var result = await _roundService.SavePick(_match.Id, _pickedTeamId, range);
 
-			Content = PickWrapper;
+	        if (_roundService.GetEditMatch() != null)
+	        {
+		        if (result.Success)
+		        {
+			        _roundStatus.MatchStatuses.First(lv => lv.Id == _match.Id).IsPicked = true;
+			        _roundService.SaveRoundStatus(_roundStatus);
+
+			        var personal = _syncService.GetPersonalAppData();
+			        if (_roundStatus.MatchStatuses.All(m => m.IsPicked) && !_roundStatus.IsFinishPagePopped)
+			        {
+				        _roundStatus.IsPicked = true;
+				        _roundStatus.IsFinishPagePopped = true;
+				        _roundService.SaveRoundStatus(_roundStatus);
+
+				        GoogleAnalytics.Current.Tracker.SendView($"{personal?.Data?.Player?.Email}-{_roundStatus.Id}-Finished");
+				        _parent.OpenView(new FinishView());
+				        return;
+			        }
+			        else
+			        {
+				        var resultTrophyModel = await _trophyService.CheckUnopenedTrophy();
+
+				        if (resultTrophyModel != TrophyType.Empty)
+				        {
+					        GoogleAnalytics.Current.Tracker.SendView($"{personal?.Data?.Player?.Email}{resultTrophyModel.ToString()}-Trophy");
+					        _parent.OpenView(new TrophyView(resultTrophyModel, new PicksResult()));
+				        }
+				        else
+				        {
+					        _parent.OpenView(new PicksResult());
+				        }
+			        }
+		        }
+		        else
+		        {
+			        await Application.Current.MainPage.DisplayAlert("Oops...", "You are already logged in on another device, please log out of the other device to resume playing on this device", "OK");
+		        }
+	        }
+	        else
+	        {
+		        if (result.Success)
+		        {
+			        View page = new PicksView(_currentRound);
+			        _roundStatus.MatchStatuses.First(lv => lv.Id == _match.Id).IsPicked = true;
+			        _roundService.SaveRoundStatus(_roundStatus);
+
+			        var personal = _syncService.GetPersonalAppData();
+			        if (_roundStatus.MatchStatuses.All(m => m.IsPicked) && !_roundStatus.IsFinishPagePopped)
+			        {
+				        _roundStatus.IsPicked = true;
+				        _roundStatus.IsFinishPagePopped = true;
+				        _roundService.SaveRoundStatus(_roundStatus);
+						GoogleAnalytics.Current.Tracker.SendView($"{personal?.Data?.Player?.Email}-{_roundStatus.Id}-Finished");
+						await _roundService.SaveEditMatch(_currentRound.Matches.First(), _roundService.GetRoundNumberById(_currentRound.Id));
+				        page = new FinishView();
+			        }
+			        var resultTrophyModel = await _trophyService.CheckUnopenedTrophy();
+
+			        if (resultTrophyModel != TrophyType.Empty)
+			        {
+				        GoogleAnalytics.Current.Tracker.SendView($"{personal?.Data?.Player?.Email}{resultTrophyModel.ToString()}-Trophy");
+				        _parent.OpenView(new TrophyView(resultTrophyModel, page));
+			        }
+			        else
+			        {
+				        _parent.OpenView(page);
+			        }
+		        }
+		        else
+		        {
+			        await Application.Current.MainPage.DisplayAlert("Oops...", "You are already logged in on another device, please log out of the other device to resume playing on this device", "OK");
+		        }
+			}
+	        _isMarginChanging = false;
 		}
+        private void PanContainer_OnMarginChanged(object sender, EventArgs e)
+        {
+	        RangeChanged(PanContainer.CurrentMarginRange);
+        }
 
-		static Label CreateOptionLabel (string text, double fontSize, string fontPath, double opacity) {
-			var label = new Label {
-				Text = text,
-				TextColor = Color.White,
-				FontSize = fontSize,
-				Opacity = opacity,
-				HorizontalOptions = LayoutOptions.Center
-			};
-			label.SetBinding (Label.FontFamilyProperty, fontPath);
-			return label;
-		}
-	}
+        private void RangeChanged(MarginRange range)
+        {
+            LabelPoints.Text = _marginRangeService.GetMarginRangeName(range, false);
+            var labels = new[] { LabelFirstMargin, LabelSecondMargin, LabelThirdMargin, LabelFourMargin, LabelFifthMargin };
+            var symbols = new[] { LabelFirstMarginSymbol, LabelSecondMarginSymbol, LabelThirdMarginSymbol, LabelFourMarginSymbol, LabelFifthMarginSymbol };
+            for (var i = 0; i < labels.Length; i++)
+                labels[i].Opacity = symbols[i].Opacity = i == range - MarginRange.MarginLeft1 ? 1 : 0.4;
+        }
+
+        private void BoxViewFullScreen_SizeChanged(object sender, EventArgs e)
+        {
+            _width = BoxViewFullScreen.Width;
+            _height = BoxViewFullScreen.Height;
+        }
+
+        #region Animation
+
+        private async void ViewTop_Clicked()
+        {
+			if(isHandleQuestion)
+			{
+				if (!_reachability.IsHostReachable())
+				{
+					await Application.Current.MainPage.DisplayAlert("Oops...","Unable to connect to the internet. Please check that wifi or mobile data is enabled.","OK");
+					return;
+				}
+				var result = await _roundService.SaveCustomAnswer(_currentRound.Id, 1);
+				if (result.Success)
+				{
+					_roundStatus.IsQuestionPicked = true;
+					_roundService.SaveRoundStatus(_roundStatus );
+					_parent.OpenView(new PicksView(_currentRound));
+				}
+				return;
+			}
+	        BoxViewFullScreen.BackgroundColor = ViewTop.BackgroundColor;
+
+            var animation = new Animation();
+
+            var scaleTopAnimation = new Animation(v => ViewTop.Scale = v, ViewTop.Scale, 3);
+            var translationYBottomAnimation = new Animation(v => ViewBottom.TranslationY = v, ViewBottom.TranslationY, _height);
+            var opacityTeamNameBottomAnimation = new Animation(v => TeamNameBottom.Opacity = v, 1, 0);
+
+            var scaleLabelAnimation = new Animation(v => TeamNameTop.Scale = v, TeamNameTop.Scale, LabelTopAnimationScale);
+            var translationYLabelAnimation = new Animation(v => TeamNameTop.TranslationY = v, TeamNameTop.TranslationY, LabelTopAnimationTranslationY);
+            var opacityLabelRoundAnimation = new Animation(v => LabelRound.Opacity = v, 1, 0);
+            var opacityLabelVsAnimation = new Animation(v => LabelVs.Opacity = v, 1, 0);
+
+            animation.Add(0, 0.7, scaleTopAnimation);
+            animation.Add(0, 0.7, translationYBottomAnimation);
+            animation.Add(0, 0.7, opacityLabelRoundAnimation);
+            animation.Add(0, 0.7, opacityTeamNameBottomAnimation);
+
+            animation.Add(0.7, 1, scaleLabelAnimation);
+            animation.Add(0.7, 1, translationYLabelAnimation);
+            animation.Add(0, 0.7, opacityLabelVsAnimation);
+
+            animation.Commit(this, "ChildAnimations", 16, 500, null, (v, c) =>
+            {
+                SetupTeamA();
+            });
+
+            _pickedTeamId = _match.Team1;
+        }
+        private async void ViewBottom_Clicked()
+        {
+			if(isHandleQuestion)
+			{
+				if (!_reachability.IsHostReachable())
+				{
+					await Application.Current.MainPage.DisplayAlert("Oops...","Unable to connect to the internet. Please check that wifi or mobile data is enabled.","OK");
+					return;
+				}
+				var result = await _roundService.SaveCustomAnswer(_currentRound.Id, 2);
+				if (result.Success)
+				{
+					_roundStatus.IsQuestionPicked = true;
+					_roundService.SaveRoundStatus(_roundStatus);
+					_parent.OpenView(new PicksView(_currentRound));
+				}
+				return;
+			}
+
+			BoxViewFullScreen.BackgroundColor = ViewBottom.BackgroundColor;
+
+            var animation = new Animation();
+
+            var scaleBottomAnimation = new Animation(v => ViewBottom.Scale = v, ViewBottom.Scale, 3);
+            var translationYTopAnimation = new Animation(v => ViewTop.TranslationY = v, ViewTop.TranslationY, _height * -1);
+            var opacityTeamNameTopAnimation = new Animation(v => TeamNameTop.Opacity = v, 1, 0);
+
+            var scaleLabelAnimation = new Animation(v => TeamNameBottom.Scale = v, TeamNameBottom.Scale, 0);
+            var opacityLabelRoundAnimation = new Animation(v => LabelRound.Opacity = v, 1, 0);
+            var opacityLabelVsAnimation = new Animation(v => LabelVs.Opacity = v, 1, 0);
+
+            animation.Add(0, 0.7, scaleBottomAnimation);
+            animation.Add(0, 0.7, translationYTopAnimation);
+            animation.Add(0, 0.7, opacityLabelRoundAnimation);
+            animation.Add(0, 0.7, opacityTeamNameTopAnimation);
+
+            animation.Add(0.7, 1, scaleLabelAnimation);
+            animation.Add(0, 0.7, opacityLabelVsAnimation);
+
+            animation.Commit(this, "ChildAnimations", 16, 500, null, (v, c) => { SetupTeamB(); });
+
+            _pickedTeamId = _match.Team2;
+        }
+
+        public const double LabelTopAnimationTranslationY = -75;
+        public const double LabelTopAnimationScale = 0.28;
+
+        private void SetupTeamA()
+        {
+            ViewTop.IsVisible = false;
+            ViewBottom.IsVisible = false;
+
+            LabelRound.IsVisible = false;
+            LabelVs.IsVisible = false;
+
+            LabelPoints.IsVisible = true;
+            LabelDescription.IsVisible = true;
+
+            TeamNameBottom.IsVisible = false;
+            PatchViewTop.IsVisible = false;
+
+            MarginPickWrapper.IsVisible = true;
+        }
+
+        private void SetupTeamB()
+        {
+            ViewTop.IsVisible = false;
+            ViewBottom.IsVisible = false;
+
+            LabelRound.IsVisible = false;
+            LabelVs.IsVisible = false;
+
+            LabelPoints.IsVisible = true;
+            LabelDescription.IsVisible = true;
+
+            TeamNameTop.IsVisible = false;
+            PatchViewTop.IsVisible = false;
+
+            MarginPickWrapper.IsVisible = true;
+        }
+        #endregion
+    }
 }
