@@ -157,15 +157,15 @@ namespace ElsaVel
             {
                 case MainPageFooter.Dashboard:
                     ImageDashboard.Source = ImageSource.FromFile("dashboard_active.png");
-                    TextDashboard.TextColor = Color.FromHex("#45cb5e");
+                    TextDashboard.TextColor = Color.FromHex(Colors.MAINGREEN);
                     break;
                 case MainPageFooter.Picks:
                     ImagePicks.Source = ImageSource.FromFile("picks_active.png");
-                    TextPicks.TextColor = Color.FromHex("#45cb5e");
+                    TextPicks.TextColor = Color.FromHex(Colors.MAINGREEN);
                     break;
                 case MainPageFooter.Leaderboard:
                     ImageLeaderboard.Source = ImageSource.FromFile("leaderboard_active.png");
-                    TextLeaderboard.TextColor = Color.FromHex("#45cb5e");
+                    TextLeaderboard.TextColor = Color.FromHex(Colors.MAINGREEN);
                     break;
             }
         }
@@ -227,7 +227,7 @@ namespace ElsaVel
         {
 	        if (canNavigate(1))
 	        {
-		        SetNavigation(false, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.Picks);
+		        SetNavigation(false, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.Picks);
 		        OpenView(new PicksResult());
 	        }
         }
@@ -264,22 +264,22 @@ namespace ElsaVel
         /// </summary>
         private void InitIcons()
         {
-            if (TextDashboard.TextColor != Color.FromHex("#BDBDBD"))
+            if (TextDashboard.TextColor != Color.FromHex(Colors.DEEPGRAY))
             {
                 ImageDashboard.Source = ImageSource.FromFile("dashboard_inactive.png");
-                TextDashboard.TextColor = Color.FromHex("#BDBDBD");
+                TextDashboard.TextColor = Color.FromHex(Colors.DEEPGRAY);
             }
 
-            if (TextPicks.TextColor != Color.FromHex("#BDBDBD"))
+            if (TextPicks.TextColor != Color.FromHex(Colors.DEEPGRAY))
             {
                 ImagePicks.Source = ImageSource.FromFile("picks_inactive.png");
-                TextPicks.TextColor = Color.FromHex("#BDBDBD");
+                TextPicks.TextColor = Color.FromHex(Colors.DEEPGRAY);
             }
 
-            if (TextLeaderboard.TextColor != Color.FromHex("#BDBDBD"))
+            if (TextLeaderboard.TextColor != Color.FromHex(Colors.DEEPGRAY))
             {
                 ImageLeaderboard.Source = ImageSource.FromFile("leaderboard_inactive.png");
-                TextLeaderboard.TextColor = Color.FromHex("#BDBDBD");
+                TextLeaderboard.TextColor = Color.FromHex(Colors.DEEPGRAY);
             }
         }
         #endregion

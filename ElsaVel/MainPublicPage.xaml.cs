@@ -49,7 +49,7 @@ namespace ElsaVel
         {
             if (canNavigate())
             {
-                SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.TEAM_QUESTION, null, BackButtonType.BACK);
+                SetNavigation(true, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.TEAM_QUESTION, null, BackButtonType.BACK);
                 ViewWrapper.Children.Clear();
                 ViewWrapper.Children.Add(new PicksResultPublic() { VerticalOptions = LayoutOptions.FillAndExpand });
             }
@@ -81,7 +81,7 @@ namespace ElsaVel
         private void InitIcons()
         {
             ImagePicks.Source = ImageSource.FromFile("picks_inactive.png");
-            TextPicks.TextColor = Color.FromHex("#BDBDBD");
+            TextPicks.TextColor = Color.FromHex(Colors.DEEPGRAY);
         }
 
         public void SetHeaderBackground(Color color)
@@ -111,7 +111,7 @@ namespace ElsaVel
             SetHeaderBackground(HeaderBg);
 
             ImagePicks.Source = ImageSource.FromFile("picks_active.png");
-            TextPicks.TextColor = Color.FromHex("#45cb5e");
+            TextPicks.TextColor = Color.FromHex(Colors.MAINGREEN);
         }
     }
 }

@@ -48,8 +48,8 @@ namespace ElsaVel.UIModel
             public string DrawMarginColor => IsAutoPick ? Colors.WHITE : "#00A94F";
             public double DrawOpacity => CaculatedScore == "10" ? 1 : 0;
             public bool DrawMarginVisible => CaculatedScore == "10";
-            public string Team1PickedMarginColor => !IsTeam1Picked ? "#f9f9f9" : "#000000";
-            public string Team2PickedMarginColor => !IsTeam2Picked ? "#FFFFFF" : "#000000";
+            public string Team1PickedMarginColor => !IsTeam1Picked ? "#f9f9f9" : Colors.BLACK;
+            public string Team2PickedMarginColor => !IsTeam2Picked ? Colors.WHITE : Colors.BLACK;
         }
     }
 }

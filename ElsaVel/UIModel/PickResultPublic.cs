@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ElsaVel.BusinessLogic.Models;
+using ElsaVel.Constants;
 using Xamarin.Forms;
 
 namespace ElsaVel.UIModel
@@ -35,10 +36,10 @@ namespace ElsaVel.UIModel
 
 
             public string WinLabelColor => IsAutoPick ? "#929292" : "#00A94F";
-            public string CaculatedScoreColor => IsAutoPick ? "#FFFFFF" : "#00A94F";
-            public string PointsColor => IsAutoPick ? "#FFFFFF" : "#00A94F";
-            public string FiveWinnerColor => IsAutoPick ? "#FFFFFF" : "#00A94F";
-            public string ThreeMarginColor => IsAutoPick ? "#FFFFFF" : "#00A94F";
+            public string CaculatedScoreColor => IsAutoPick ? Colors.WHITE : "#00A94F";
+            public string PointsColor => IsAutoPick ? Colors.WHITE : "#00A94F";
+            public string FiveWinnerColor => IsAutoPick ? Colors.WHITE : "#00A94F";
+            public string ThreeMarginColor => IsAutoPick ? Colors.WHITE : "#00A94F";
             public double AutoPickOpacity => IsAutoPick ? 1 : 0;
             public double Team1Opacity => Team1Score != null && Team2Score != null && (Team1Score > Team2Score || Team1Score == Team2Score) ? 1 : 0;
             public double Team2Opacity => Team2Score != null && Team1Score != null && (Team2Score > Team1Score || Team1Score == Team2Score) ? 1 : 0;

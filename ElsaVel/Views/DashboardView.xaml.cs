@@ -94,7 +94,7 @@ namespace ElsaVel.Views
             _parent.SetNavigation(
                 needBackBtn: false,
                 HeaderBg: Color.White,
-                ShortNameBg: Color.FromHex("#45cb5e"),
+                ShortNameBg: Color.FromHex(Colors.MAINGREEN),
                 ShortNameColor: Color.White,
                 footer: MainPageFooter.Dashboard);
 

@@ -9,6 +9,7 @@ using ElsaVel.Interfaces;
 using System.Xml.Serialization;
 using ElsaVel.BusinessLogic.Enums;
 using ElsaVel.Utils;
+using ElsaVel.Constants;
 
 namespace ElsaVel.Views
 {
@@ -59,7 +60,7 @@ namespace ElsaVel.Views
 
             try
             {
-                this.FindParentElement<MainPage>().SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.SideMenu, _returView, BackButtonType.DirectVisibility, false);
+                this.FindParentElement<MainPage>().SetNavigation(true, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.SideMenu, _returView, BackButtonType.DirectVisibility, false);
             }
             catch
             {

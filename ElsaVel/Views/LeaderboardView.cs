@@ -81,9 +81,9 @@ namespace ElsaVel.Views
         private void InitPage()
         {
             _parent.SetNavigation(false,
-                Color.FromHex("#45cb5e"),
+                Color.FromHex(Colors.MAINGREEN),
                 Color.White,
-                Color.FromHex("#45cb5e"),
+                Color.FromHex(Colors.MAINGREEN),
                 MainPageFooter.Leaderboard,
                 null,
                 BackButtonType.Custom,
@@ -130,7 +130,7 @@ namespace ElsaVel.Views
                         Name = string.Format("{0} {1}", l.FirstName, l.LastName),
                         Rank = l.Rank.HasValue ? l.Rank.Value : 0,
                         IsCurrentUser = player.Id == l.Id.ToString(),
-                        BackgroundColour = player.Id == l.Id.ToString() ? "#45cb5e" : "#FFFFFF",
+                        BackgroundColour = player.Id == l.Id.ToString() ? Colors.MAINGREEN : Colors.WHITE,
                         Opacity = 1.0f
                     }).OrderBy(l => l.Rank).ToList()
             };
@@ -150,7 +150,7 @@ namespace ElsaVel.Views
                             Name = string.Format("{0} {1}", player.FirstName, player.LastName),
                             Rank = player.Rank.Value,
                             IsCurrentUser = true,
-                            BackgroundColour = "#45cb5e",
+                            BackgroundColour = Colors.MAINGREEN,
                             Opacity = 1.0f
                         };
 
@@ -166,7 +166,7 @@ namespace ElsaVel.Views
                 Name = "__",
                 Rank = 0,
                 IsCurrentUser = false,
-                BackgroundColour = "#FFFFFF",
+                BackgroundColour = Colors.WHITE,
                 Opacity = 0f
             };
 

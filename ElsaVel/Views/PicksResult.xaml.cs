@@ -67,7 +67,7 @@ namespace ElsaVel.Views
             _parent = this.FindParentElement<MainPage>();
             _parent.SetNavigation(needBackBtn: false,
                 HeaderBg: Color.White,
-                ShortNameBg: Color.FromHex("#45cb5e"),
+                ShortNameBg: Color.FromHex(Colors.MAINGREEN),
                 ShortNameColor: Color.White,
                 footer: MainPageFooter.Picks);
 
@@ -144,7 +144,7 @@ namespace ElsaVel.Views
                 var label = new Label
                 {
                     Text = (i + 1).ToString(),
-                    TextColor = Color.FromHex("#BDBDBD"),
+                    TextColor = Color.FromHex(Colors.DEEPGRAY),
                     FontSize = 16,
                     FontFamily = new Fonts().BrandonGrotesqueBold
                 };
@@ -232,10 +232,10 @@ namespace ElsaVel.Views
         {
             foreach (var label in RoundWrapper.Children)
             {
-                (label as Label).TextColor = Color.FromHex("#BDBDBD");
+                (label as Label).TextColor = Color.FromHex(Colors.DEEPGRAY);
             }
 
-            (RoundWrapper.Children[roundNumber - 1] as Label).TextColor = Color.FromHex("#45cb5e");
+            (RoundWrapper.Children[roundNumber - 1] as Label).TextColor = Color.FromHex(Colors.MAINGREEN);
         }
 
         #region Initialization
@@ -255,12 +255,12 @@ namespace ElsaVel.Views
                     Team1 = new Team
                     {
                         Name = "TEAM",
-                        Colour = "#BDBDBD"
+                        Colour = Colors.DEEPGRAY
                     },
                     Team2 = new Team
                     {
                         Name = "TEAM",
-                        Colour = "#BDBDBD"
+                        Colour = Colors.DEEPGRAY
                     }
                 });
             }

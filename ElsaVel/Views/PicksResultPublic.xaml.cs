@@ -127,7 +127,7 @@ namespace ElsaVel.Views
                 var round = new Label()
                 {
                     Text = (i + 1).ToString(),
-                    TextColor = Color.FromHex("#BDBDBD"),
+                    TextColor = Color.FromHex(Colors.DEEPGRAY),
                     FontSize = 16,
                     FontFamily = new Fonts().BrandonGrotesqueBold
                 };
@@ -196,10 +196,10 @@ namespace ElsaVel.Views
         {
             foreach (var label in RoundWrapper.Children)
             {
-                (label as Label).TextColor = Color.FromHex("#BDBDBD");
+                (label as Label).TextColor = Color.FromHex(Colors.DEEPGRAY);
             }
 
-            (RoundWrapper.Children[roundNumber - 1] as Label).TextColor = Color.FromHex("#45cb5e");
+            (RoundWrapper.Children[roundNumber - 1] as Label).TextColor = Color.FromHex(Colors.MAINGREEN);
         }
                 
         private PickResultPublic InitEmptyPickResultModel()
@@ -218,12 +218,12 @@ namespace ElsaVel.Views
                     Team1 = new Team
                     {
                         Name = "TEAM",
-                        Colour = "#BDBDBD"
+                        Colour = Colors.DEEPGRAY
                     },
                     Team2 = new Team
                     {
                         Name = "TEAM",
-                        Colour = "#BDBDBD"
+                        Colour = Colors.DEEPGRAY
                     }
                 });
             }

@@ -146,13 +146,13 @@ namespace ElsaVel.Views
 		        {
 			        Name = this._currentRound.ZallanexQuestionChoice1 ?? "",
 					TitleImagePathOnDevice = _currentRound.ZallanexQuestionChoice1OnDevice,
-			        Colour = "#45cb5e"
+			        Colour = Colors.CUSTOM_QUESTION_COLOUR_TOP
 		        };
 		        team2 = new Team
 		        {
 			        Name = this._currentRound.ZallanexQuestionChoice2 ?? "",
 					TitleImagePathOnDevice = _currentRound.ZallanexQuestionChoice2OnDevice,
-					Colour = "#2fad46"
+					Colour = Colors.CUSTOM_QUESTION_COLOUR_BOTTOM
 		        };
 		        LabelRound.Text = _currentRound.ZallanexQuestion;
 	        }

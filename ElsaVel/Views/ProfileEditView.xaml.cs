@@ -52,8 +52,8 @@ namespace ElsaVel.Views
 		public void InitPage()
 		{
 			MainPage mainPage = XamarinElement.FindParentElement<MainPage>( this );
-			mainPage?.SetNavigation( true, Color.FromHex( "#0e4375" ),
-				Color.White, Color.FromHex( "#0e4375" ),
+			mainPage?.SetNavigation( true, Color.FromHex( Colors.DARKBLUE ),
+				Color.White, Color.FromHex( Colors.DARKBLUE ),
 				BusinessLogic.Enums.MainPageFooter.Settings, new ProfileView(), BusinessLogic.Enums.BackButtonType.Default, true );
 
 			_personal = _syncService.GetPersonalAppData();

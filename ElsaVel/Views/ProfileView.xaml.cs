@@ -50,12 +50,12 @@ namespace ElsaVel.Views
 			var appModel = _syncService.GetPublicAppData();
 
 			_parent = this.FindParentElement<MainPage>();
-			_parent.SetNavigation(false, Color.FromHex("#0e4375"), Color.White, Color.FromHex("#0e4375"), MainPageFooter.TimerAndProgress, null, BackButtonType.None, true);
+			_parent.SetNavigation(false, Color.FromHex(Colors.DARKBLUE), Color.White, Color.FromHex(Colors.DARKBLUE), MainPageFooter.TimerAndProgress, null, BackButtonType.None, true);
 			TermWrapper.GestureRecognizers.Add(new TapGestureRecognizer()
 			{
 				Command = new Command(() =>
 				{
-					_parent.SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.Navigation, this, BackButtonType.SecondBack, true);
+					_parent.SetNavigation(true, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.Navigation, this, BackButtonType.SecondBack, true);
 					_parent.OpenView(new ExternalPageView(appModel.TermsAndConditions, this));
 				})
 			});
@@ -63,7 +63,7 @@ namespace ElsaVel.Views
 			{
 				Command = new Command(() =>
 				{
-					_parent.SetNavigation(true, Color.White, Color.FromHex("#45cb5e"), Color.White, MainPageFooter.Navigation, this, BackButtonType.SecondBack, true);
+					_parent.SetNavigation(true, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.Navigation, this, BackButtonType.SecondBack, true);
 					_parent.OpenView(new ExternalPageView(appModel.PrivacyPolicy, this));
 				})
 			});
