@@ -169,7 +169,7 @@ namespace ElsaVel
         void PickerIsMemberChanged(object sender, EventArgs e)
         {
             var picker = sender as Picker;
-            if ((sender as Picker).SelectedIndex == 1)
+            if (picker.SelectedIndex == 1)
             {
                 LabelMemberNumber.IsVisible = true;
                 EntryMemberNumber.IsVisible = true;

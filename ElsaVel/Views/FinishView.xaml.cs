@@ -20,13 +20,12 @@ namespace ElsaVel.Views
 			base.OnParentSet();
 			if (Parent == null)
 				return;
-			(this.FindParentElement<MainPage>() as MainPage).SetNavigation (false, Color.FromHex("#fa685f"), Color.White, Color.FromHex("#fa685f"), MainPageFooter.None);
+			this.FindParentElement<MainPage>().SetNavigation (false, Color.FromHex("#fa685f"), Color.White, Color.FromHex("#fa685f"), MainPageFooter.None);
 		}
 
 		private void ButtonSeePicks_Clicked(object sender, EventArgs e)
 		{
-			var parent = this.FindParentElement<MainPage>();
-			(parent as MainPage).PicksClicked ();
+			this.FindParentElement<MainPage>().PicksClicked ();
 		}
 	}
 }

@@ -177,7 +177,7 @@ namespace ElsaVel.Views
 
             ShortNameImage = new Image
             {
-                Source = (ImageSource)new ImageSourceConverter().ConvertFromInvariantString("round_white"),
+                Source = "round_white",
                 HeightRequest = 45.0,
                 WidthRequest = 45.0
             };
@@ -279,7 +279,7 @@ namespace ElsaVel.Views
 
             Image diagonalEdge = new Image
             {
-                Source = (ImageSource)new ImageSourceConverter().ConvertFromInvariantString("green_diagonal_edge"),
+                Source = "green_diagonal_edge",
                 Aspect = Aspect.Fill,
                 Margin = new Thickness(0, -1, 0, 0)
             };

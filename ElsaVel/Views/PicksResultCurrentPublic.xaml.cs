@@ -36,7 +36,7 @@ namespace ElsaVel.Views
 	    {
             if (e.PropertyName == ListView.ItemsSourceProperty.PropertyName && TeamWrapper.ItemsSource != null)
 	        {
-	            TeamWrapper.ScrollTo((TeamWrapper.ItemsSource.Cast<object>().FirstOrDefault()), ScrollToPosition.Start, true);
+	            TeamWrapper.ScrollTo(TeamWrapper.ItemsSource.Cast<object>().FirstOrDefault(), ScrollToPosition.Start, true);
 	        }
 	    }
 

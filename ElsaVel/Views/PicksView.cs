@@ -144,13 +144,13 @@ namespace ElsaVel.Views
 	        {
 		        team1 = new Team
 		        {
-			        Name = this._currentRound.ZallanexQuestionChoice1 ?? "",
+			        Name = _currentRound.ZallanexQuestionChoice1 ?? "",
 					TitleImagePathOnDevice = _currentRound.ZallanexQuestionChoice1OnDevice,
 			        Colour = Colors.CUSTOM_QUESTION_COLOUR_TOP
 		        };
 		        team2 = new Team
 		        {
-			        Name = this._currentRound.ZallanexQuestionChoice2 ?? "",
+			        Name = _currentRound.ZallanexQuestionChoice2 ?? "",
 					TitleImagePathOnDevice = _currentRound.ZallanexQuestionChoice2OnDevice,
 					Colour = Colors.CUSTOM_QUESTION_COLOUR_BOTTOM
 		        };
