@@ -26,7 +26,7 @@ namespace ElsaVel
 		private CustomPicker PickerState, PickerType, PickerIsMember, PickerJoinMember;
 		private Image ImgStateArrow, ImgTypeArrow, ImgIsMemberArrow, ImgJoinMemberArrow;
 		private CheckBoxView CheckTC, CheckAge;
-		private CachedImage ImageTCLabel, Image17Label, ButtonCreate;
+		private CachedImage ImageTCLabel, ImageAgeLabel, ButtonCreate;
 		private LoadingOverlay LoadingOverlay;
 
 		#region Layout
@@ -120,8 +120,8 @@ namespace ElsaVel
 			var termsRow = CreateCheckRow (CheckTC, ImageTCLabel);
 
 			CheckAge = new CheckBoxView ();
-			Image17Label = new CachedImage { Source = "age", Aspect = Aspect.AspectFit };
-			var ageRow = CreateCheckRow (CheckAge, Image17Label);
+			ImageAgeLabel = new CachedImage { Source = "age", Aspect = Aspect.AspectFit };
+			var ageRow = CreateCheckRow (CheckAge, ImageAgeLabel);
 
 			ButtonCreate = new CachedImage {
 				Source = "button_create",
@@ -205,7 +205,7 @@ namespace ElsaVel
 				{ "CheckTC", CheckTC },
 				{ "ImageTCLabel", ImageTCLabel },
 				{ "CheckAge", CheckAge },
-				{ "Image17Label", Image17Label },
+				{ "ImageAgeLabel", ImageAgeLabel },
 				{ "ButtonCreate", ButtonCreate },
 				{ "LoadingOverlay", LoadingOverlay }
 			};

@@ -12,12 +12,12 @@ namespace ElsaVel.BusinessLogic.Services
 
         public MarginRangeService()
         {
-            ISyncService r;
+            ISyncService syncService;
             using (var scope = AppContainer.Container.BeginLifetimeScope())
             {
-                r = scope.Resolve<ISyncService>();
+                syncService = scope.Resolve<ISyncService>();
             }
-            _appData = r.GetPublicAppData();
+            _appData = syncService.GetPublicAppData();
         }
 
         public string GetMarginRangeName(MarginRange margin, bool isAutoPick)

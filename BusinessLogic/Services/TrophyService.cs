@@ -31,7 +31,7 @@ namespace ElsaVel.BusinessLogic.Services
             return Task.FromResult(status ?? new TrophiesStatus());
         }
 
-        public async Task SaveTrophySttatus(TrophiesStatus status)
+        public async Task SaveTrophyStatus(TrophiesStatus status)
         {
             App.Current.Properties[TrophiesStatusKey] = JsonConvert.SerializeObject(status);
             await App.Current.SavePropertiesAsync();
@@ -67,7 +67,7 @@ namespace ElsaVel.BusinessLogic.Services
                 if (trophy.Item1 == true && !status.Opened.Contains(trophy.Item2))
                 {
                     status.Opened.Add(trophy.Item2);
-                    await SaveTrophySttatus(status);
+                    await SaveTrophyStatus(status);
                     return trophy.Item2;
                 }
             }

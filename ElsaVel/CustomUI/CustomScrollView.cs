@@ -40,7 +40,7 @@ namespace ElsaVel.CustomUI
             if (isScrolling) return;
             var x = round * SnappingInterval - App.ScreenWidth / 4;
             await ScrollToAsync(x, 0, true);
-            var snapPoint = GetSnapPoint();
+            GetSnapPoint();
         }
 
         async Task ScrollTo()
@@ -66,11 +66,11 @@ namespace ElsaVel.CustomUI
         {
 
             var oldRound = Round;
-            EventHandler dosomething = OnPickedEventHandler;
+            EventHandler pickedHandler = OnPickedEventHandler;
             double x = 0;
 
-            var witdthoffixer = SnappingInterval / 2;
-            if (ScrollX % SnappingInterval <= witdthoffixer)
+            var halfInterval = SnappingInterval / 2;
+            if (ScrollX % SnappingInterval <= halfInterval)
             {
                 x = (int)(ScrollX / SnappingInterval) * SnappingInterval;
                 Round = (int)(ScrollX / SnappingInterval) + 1;
@@ -83,7 +83,7 @@ namespace ElsaVel.CustomUI
 
             if (oldRound != Round)
             {
-                dosomething?.Invoke(this, null);
+                pickedHandler?.Invoke(this, null);
             }
 
             if (x == 0) x = 1;//fixed strange issues in round1.

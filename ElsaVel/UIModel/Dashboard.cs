@@ -14,10 +14,10 @@ namespace ElsaVel.UIModel
         {
             get
             {
-                string trimedName = FullName.Trim().Split(' ').First().ToUpper();
+                string firstName = FullName.Trim().Split(' ').First().ToUpper();
 
-                if (trimedName.Length > 0)
-                    return trimedName;
+                if (firstName.Length > 0)
+                    return firstName;
                 else
                     return " ";
             }
@@ -26,9 +26,9 @@ namespace ElsaVel.UIModel
         {
             get
             {
-                string trimedName = FullName.Trim().Split(' ').Last().ToUpper();
-                if (trimedName.Length > 0)
-                    return trimedName;
+                string lastName = FullName.Trim().Split(' ').Last().ToUpper();
+                if (lastName.Length > 0)
+                    return lastName;
                 else
                     return " ";
             }

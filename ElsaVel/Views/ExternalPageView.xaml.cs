@@ -17,11 +17,11 @@ namespace ElsaVel.Views
     public partial class ExternalPageView : ContentView
     {
         private string _url = string.Empty;
-        private View _returView;
+        private View _returnView;
 
         private readonly IStorageProvider _storageProvider;
 
-        public ExternalPageView(string url, View returView)
+        public ExternalPageView(string url, View returnView)
         {
             InitializeComponent();
 
@@ -30,7 +30,7 @@ namespace ElsaVel.Views
                 _storageProvider = scope.Resolve<IStorageProvider>();
             }
 
-            _returView = returView;
+            _returnView = returnView;
 
             if (!string.IsNullOrEmpty(url))
             {
@@ -39,9 +39,7 @@ namespace ElsaVel.Views
                 if (!url.Trim().StartsWith("http"))
                 {
                     string template = DependencyService.Get<IBaseUrl>().GetTemplate("terms_condition.html");
-                    var hWWS = new HtmlWebViewSource();
-                    hWWS.Html = template.Replace("{{body}}", _url);
-                    WebWrapper.Source = hWWS;
+                    WebWrapper.Source = new HtmlWebViewSource { Html = template.Replace("{{body}}", _url) };
                 }
                 else
                 {
@@ -60,7 +58,7 @@ namespace ElsaVel.Views
 
             try
             {
-                this.FindParentElement<MainPage>().SetNavigation(true, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.SideMenu, _returView, BackButtonType.DirectVisibility, false);
+                this.FindParentElement<MainPage>().SetNavigation(true, Color.White, Color.FromHex(Colors.MAINGREEN), Color.White, MainPageFooter.SideMenu, _returnView, BackButtonType.DirectVisibility, false);
             }
             catch
             {

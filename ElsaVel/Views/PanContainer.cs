@@ -26,12 +26,12 @@ namespace ElsaVel.Views
             var panGesture = new PanGestureRecognizer();
             panGesture.PanUpdated += OnPanUpdated;
             var tapGesture = new TapGestureRecognizer();
-            tapGesture.Tapped += TagGesture_Tapped;
+            tapGesture.Tapped += TapGesture_Tapped;
             GestureRecognizers.Add(panGesture);
             GestureRecognizers.Add(tapGesture);
         }
 
-        private void TagGesture_Tapped(object sender, EventArgs e)
+        private void TapGesture_Tapped(object sender, EventArgs e)
         {
             if (GetSliderButton().BackgroundColor != SliderButtonColor)
             {

@@ -150,7 +150,7 @@ namespace ElsaVel.Views
                 };
 
                 var gesture = new TapGestureRecognizer();
-                gesture.Tapped += roundTagGesture_Tapped;
+                gesture.Tapped += roundTapGesture_Tapped;
                 label.GestureRecognizers.Add(gesture);
 
                 RoundWrapper.Children.Add(label, Constraint.Constant(calculatedWidth), yConstraint: null,
@@ -159,7 +159,7 @@ namespace ElsaVel.Views
             }
         }
 
-        private async void roundTagGesture_Tapped(object sender, EventArgs e)
+        private async void roundTapGesture_Tapped(object sender, EventArgs e)
         {
             var number = Convert.ToInt16((sender as Label).Text);
             await ScrollWrapper.ScrollToAsync(number);

@@ -133,7 +133,7 @@ namespace ElsaVel.Views
                 };
                 var tapGestureRecognizer = new TapGestureRecognizer();
 
-                tapGestureRecognizer.Tapped += roundTagGesture_Tapped;
+                tapGestureRecognizer.Tapped += roundTapGesture_Tapped;
                 round.GestureRecognizers.Add(tapGestureRecognizer);
 
                 RoundWrapper.Children.Add(round,
@@ -144,7 +144,7 @@ namespace ElsaVel.Views
             }
         }
 
-        private async void roundTagGesture_Tapped(object sender, EventArgs e)
+        private async void roundTapGesture_Tapped(object sender, EventArgs e)
         {
             var roundNumber = Convert.ToInt16((sender as Label).Text);
 
@@ -155,8 +155,8 @@ namespace ElsaVel.Views
         {
             if (currentRound == null || !currentRound.Matches.Any())
             {
-                var emtryPickResultModel = InitEmptyPickResultModel();
-                BindCurrent(emtryPickResultModel.MatchList);
+                var emptyPickResultModel = InitEmptyPickResultModel();
+                BindCurrent(emptyPickResultModel.MatchList);
             }
             else
             {

@@ -79,61 +79,61 @@ namespace ElsaVel.Views
 			LabelName.Text = $"{player.FirstName.ToUpper()} {player.LastName.ToUpper()}";
 			LabelShortName.Text = player.ShortName;
 
-			var ltrophies = new List<TropyBindingModel>();
+			var trophies = new List<TropyBindingModel>();
 			if (user.Data.Player.TrophyLeader10.HasValue)
 			{
 				if(user.Data.Player.TrophyLeader10.Value)
-					ltrophies.Add(new TropyBindingModel{Filename = "trophy_leader_10",TrophyType = TrophyType.Club10});
+					trophies.Add(new TropyBindingModel{Filename = "trophy_leader_10",TrophyType = TrophyType.Club10});
 			}
 
 			if (user.Data.Player.TrophyLeader50.HasValue)
 			{
 				if (user.Data.Player.TrophyLeader50.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_50", TrophyType = TrophyType.Club50 });
+					trophies.Add(new TropyBindingModel { Filename = "trophy_leader_50", TrophyType = TrophyType.Club50 });
 			}
 			if (user.Data.Player.TrophyLeader100.HasValue)
 			{
 				if (user.Data.Player.TrophyLeader100.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_leader_100", TrophyType = TrophyType.Club100 });
+					trophies.Add(new TropyBindingModel { Filename = "trophy_leader_100", TrophyType = TrophyType.Club100 });
 			}
 			if (user.Data.Player.TrophyPoints150.HasValue)
 			{
 				if (user.Data.Player.TrophyPoints150.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_commet", TrophyType = TrophyType.Unstoppable });
+					trophies.Add(new TropyBindingModel { Filename = "trophy_commet", TrophyType = TrophyType.Unstoppable });
 			}
 			if (user.Data.Player.TrophyMadePicks.HasValue)
 			{
 				if (user.Data.Player.TrophyMadePicks.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_homework", TrophyType = TrophyType.Homework });
+					trophies.Add(new TropyBindingModel { Filename = "trophy_homework", TrophyType = TrophyType.Homework });
 			}
 			if (user.Data.Player.TrophyConsectiveWin2.HasValue)
 			{
 				if (user.Data.Player.TrophyConsectiveWin2.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_astronaut", TrophyType = TrophyType.Astronant });
+					trophies.Add(new TropyBindingModel { Filename = "trophy_astronaut", TrophyType = TrophyType.Astronant });
 			}
 			if (user.Data.Player.TrophyConsectiveWin3.HasValue)
 			{
 				if (user.Data.Player.TrophyConsectiveWin3.Value)
-					ltrophies.Add(new TropyBindingModel { Filename = "trophy_octopus", TrophyType = TrophyType.Octorus });
+					trophies.Add(new TropyBindingModel { Filename = "trophy_octopus", TrophyType = TrophyType.Octorus });
 			}
 
-			var count = ltrophies.Count;
-			for (int _i = 0; _i < count; _i += 3)
+			var count = trophies.Count;
+			for (int i = 0; i < count; i += 3)
 			{
-				BindingTrophy(ltrophies[_i], count >= _i + 2 ? ltrophies[_i + 1] : null, count >= _i + 3 ? ltrophies[_i + 2] : null);
+				BindingTrophy(trophies[i], count >= i + 2 ? trophies[i + 1] : null, count >= i + 3 ? trophies[i + 2] : null);
 			}
 
 			if (count == 0)
 			{
 				
-				var mes = new Label()
+				var messageLabel = new Label()
 				{
 					Margin = new Thickness(10,0,10,0),
 					Text = "You have not yet earned any trophies",
 					FontFamily = new Fonts().BrandonGrotesqueMedium,
 					FontSize = 15
 				};
-				TrophiesWrapper.Children.Add(mes);
+				TrophiesWrapper.Children.Add(messageLabel);
 
 			}
 		}
@@ -156,14 +156,14 @@ namespace ElsaVel.Views
 			TrophiesWrapper.Children.Add(wrapper);
 		}
 
-		private CustomImage BuildImage(TropyBindingModel tropy, TapGestureRecognizer gesture)
+		private CustomImage BuildImage(TropyBindingModel trophy, TapGestureRecognizer gesture)
 		{
-			if (tropy != null)
+			if (trophy != null)
 			{
 				var image = new CustomImage
 				{
-					Source = tropy.Filename,
-					TrophyType = tropy.TrophyType,
+					Source = trophy.Filename,
+					TrophyType = trophy.TrophyType,
 					Margin = new Thickness(0, 0, 10, 0),
 					HorizontalOptions = LayoutOptions.End,
 					WidthRequest = 100

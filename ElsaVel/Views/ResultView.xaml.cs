@@ -27,7 +27,7 @@ namespace ElsaVel.Views
 
         private readonly IRoundService _roundService;
         private readonly ISyncService _syncService;
-        private int _previouseRoundNumber;
+        private int _previousRoundNumber;
 
         private PersonalInfo _personal;
         private Player _player;
@@ -62,7 +62,7 @@ namespace ElsaVel.Views
                 return;
             }
 
-            _previouseRoundNumber = _roundService.GetRoundNumberById(round.Id);
+            _previousRoundNumber = _roundService.GetRoundNumberById(round.Id);
             _personal = _syncService.GetPersonalAppData();
             _player = _personal.Data.Player;
 
@@ -75,13 +75,13 @@ namespace ElsaVel.Views
 
         public void InitPage()
         {
-            var view = this.FindParentElement<MainPage>();
-            view.SetNavigation(true, Color.FromHex("#d94452"), Color.White, Color.FromHex("#d94452"), MainPageFooter.Default, _returnView, BackButtonType.Menu, false);
+            var mainPage = this.FindParentElement<MainPage>();
+            mainPage.SetNavigation(true, Color.FromHex("#d94452"), Color.White, Color.FromHex("#d94452"), MainPageFooter.Default, _returnView, BackButtonType.Menu, false);
             var model = this.BuildPageModel();
 
             if (model.Points == null || model.Rank == null)
             {
-                Device.BeginInvokeOnMainThread(() => view.OpenView(_returnView));
+                Device.BeginInvokeOnMainThread(() => mainPage.OpenView(_returnView));
                 return;
             }
 
@@ -94,34 +94,31 @@ namespace ElsaVel.Views
         private void SetupEvents()
         {
             var gesture = new TapGestureRecognizer();
-            gesture.Tapped += this.Gesture_Tapped;
+            gesture.Tapped += this.MaskView_Tapped;
             this.MaskView.GestureRecognizers.Add(gesture);
         }
 
-        private void Gesture_Tapped(object sender, EventArgs e)
+        private void MaskView_Tapped(object sender, EventArgs e)
         {
-            var view = this.FindParentElement<MainPage>();
-            view.OpenView(_returnView);
+            this.FindParentElement<MainPage>().OpenView(_returnView);
         }
 
         private Dashboard BuildPageModel()
         {
-            var model = new Dashboard
+            return new Dashboard
             {
                 FullName = $"{_player.FirstName} {_player.LastName}",
                 Rank = _player.Rank,
-                Round = _previouseRoundNumber,
+                Round = _previousRoundNumber,
                 Points = _player.Score
             };
-            return model;
         }
 
         #region Methods
 
         private void ButtonViewResult_Clicked(object sender, EventArgs e)
         {
-            var view = this.FindParentElement<MainPage>();
-            view.OpenView(new LeaderboardView());
+            this.FindParentElement<MainPage>().OpenView(new LeaderboardView());
         }
 
         #endregion

@@ -10,13 +10,13 @@ namespace ElsaVel.Views
     public partial class TrophyView : ContentView
     {
         private readonly View _returnView;
-        private readonly TrophyType _tropyType;
+        private readonly TrophyType _trophyType;
 
         public TrophyView(TrophyType type, View returnView)
         {
 			InitializeComponent();
             BindingContext = new Constants.BindableProperties();
-            _tropyType = type;
+            _trophyType = type;
             _returnView = returnView;
         }
 
@@ -33,28 +33,28 @@ namespace ElsaVel.Views
 
         private void InitPage()
         {
-            switch (_tropyType)
+            switch (_trophyType)
             {
                 case TrophyType.Club10:
-                    SetupTropy("#ffde0f","animation_top10.json", "YOU'RE PURE GOLD", "YOU'RE IN THE TOP TEN PLAYERS.");
+                    SetupTrophy("#ffde0f","animation_top10.json", "YOU'RE PURE GOLD", "YOU'RE IN THE TOP TEN PLAYERS.");
                     break;
                 case TrophyType.Club50:
-                    SetupTropy("#c1cdd8", "animation_top50.json", "BREAKING THE LEADERBOARD!", "YOU'RE IN THE TOP FIFTY PLAYERS.");
+                    SetupTrophy("#c1cdd8", "animation_top50.json", "BREAKING THE LEADERBOARD!", "YOU'RE IN THE TOP FIFTY PLAYERS.");
                     break;
                 case TrophyType.Club100:
-                    SetupTropy("#fb9e72","animation_top100.json", "CONGRATULATIONS", "YOU'RE IN THE ONE HUNDRED BEST PLAYERS.");
+                    SetupTrophy("#fb9e72","animation_top100.json", "CONGRATULATIONS", "YOU'RE IN THE ONE HUNDRED BEST PLAYERS.");
                     break;
                 case TrophyType.Astronant:
-                    SetupTropy("#283a5d", "animation_astronaut.json", "YOU'RE OUTER SPACE!", "YOU MUST COME FROM ANOTHER PLACE. YOU GOT TWO PREDICTIONS RIGHT IN A ROW.");
+                    SetupTrophy("#283a5d", "animation_astronaut.json", "YOU'RE OUTER SPACE!", "YOU MUST COME FROM ANOTHER PLACE. YOU GOT TWO PREDICTIONS RIGHT IN A ROW.");
                     break;
                 case TrophyType.Homework:
-					SetupTropy("#4a8bdb","animation_autopicks.json", "HOMEWORK IS DONE!", "EVERY WEEK YOU'VE MADE YOUR PICKS!");
+					SetupTrophy("#4a8bdb","animation_autopicks.json", "HOMEWORK IS DONE!", "EVERY WEEK YOU'VE MADE YOUR PICKS!");
                     break;
                 case TrophyType.Octorus:
-                    SetupTropy("#4ec2e7", "animation_octopus.json", "WHERE ARE YOU HIDING PAUL?", "WE KNOW THAT PAUL THE OCTOPUS IS HELPING YOU OUT, BUT STILL YOU GOT THREE PREDICTIONS RIGHT IN A ROW.");
+                    SetupTrophy("#4ec2e7", "animation_octopus.json", "WHERE ARE YOU HIDING PAUL?", "WE KNOW THAT PAUL THE OCTOPUS IS HELPING YOU OUT, BUT STILL YOU GOT THREE PREDICTIONS RIGHT IN A ROW.");
                     break;
                 case TrophyType.Unstoppable:
-                    SetupTropy("#2f2854", "animation_comet.json", "YOU'RE UNSTOPPABLE", "YOU GOT MORE THAN 150 POINTS IN TOTAL");
+                    SetupTrophy("#2f2854", "animation_comet.json", "YOU'RE UNSTOPPABLE", "YOU GOT MORE THAN 150 POINTS IN TOTAL");
                     break;
             }   
         }
@@ -62,22 +62,22 @@ namespace ElsaVel.Views
         private void SetupEvents()
         {
             var tapGesture = new TapGestureRecognizer();
-            tapGesture.Tapped += Gesture_Tapped;
+            tapGesture.Tapped += MaskView_Tapped;
             MaskView.GestureRecognizers.Add(tapGesture);
 
         }
 
-        private void Gesture_Tapped(object sender, EventArgs e)
+        private void MaskView_Tapped(object sender, EventArgs e)
         {
             this.FindParentElement<MainPage>().OpenView(_returnView);
         }
 
-        private void SetupTropy(string background, string animationJson, string title, string description)
+        private void SetupTrophy(string background, string animationJson, string title, string description)
         {
-			Color traficoColor = Color.FromHex(background);
+			Color backgroundColor = Color.FromHex(background);
             
-            this.FindParentElement<MainPage>().SetNavigation(true, traficoColor, Color.White, traficoColor, MainPageFooter.Hide, _returnView, BackButtonType.Back, true);
-			ContentWrapper.BackgroundColor = traficoColor;
+            this.FindParentElement<MainPage>().SetNavigation(true, backgroundColor, Color.White, backgroundColor, MainPageFooter.Hide, _returnView, BackButtonType.Back, true);
+			ContentWrapper.BackgroundColor = backgroundColor;
             TitleLabel.Text = title;
             AnimationView.Animation = animationJson;
             DescriptionLabel.Text = description;

@@ -7,7 +7,7 @@ namespace ElsaVel.BusinessLogic.Services
     public interface ITrophyService
     {
         Task<TrophiesStatus> GetTrophyStatus();
-        Task SaveTrophySttatus(TrophiesStatus status);
+        Task SaveTrophyStatus(TrophiesStatus status);
         Task<TrophyType> CheckUnopenedTrophy();
     }
 }
