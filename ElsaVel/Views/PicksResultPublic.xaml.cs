@@ -89,8 +89,8 @@ namespace ElsaVel.Views
 
         private void BindingRound()
         {
-            var currentPick = _roundService.GetCurrentRound();
-            var matchCount = _appData.MatchRounds.Count;
+            var currentRound = _roundService.GetCurrentRound();
+            var roundCount = _appData.MatchRounds.Count;
             var editMatch = _roundService.GetEditMatch();
 
             // Binding default round
@@ -102,16 +102,16 @@ namespace ElsaVel.Views
             }
             else
             {
-                ScrollWrapper.DefaultRound = currentPick != null ? _roundService.GetRoundNumberById(currentPick.Id) : 1;
+                ScrollWrapper.DefaultRound = currentRound != null ? _roundService.GetRoundNumberById(currentRound.Id) : 1;
             }
 
             // Binding rounds components
             ScrollWrapper.SnappingInterval = (int) App.ScreenWidth / 4;
             ScrollWrapper.InitializeScrollView();
 
-            RoundWrapper.WidthRequest = ((int) App.ScreenWidth / 4 * matchCount) + ((int) App.ScreenWidth/4 * 3);
+            RoundWrapper.WidthRequest = ((int) App.ScreenWidth / 4 * roundCount) + ((int) App.ScreenWidth/4 * 3);
 
-            for (var i = 0; i < matchCount; i++)
+            for (var i = 0; i < roundCount; i++)
             {
                 double x = 0;
 
@@ -187,9 +187,9 @@ namespace ElsaVel.Views
 
             HighlightRoundNumber(_roundNumber);
 
-            var currentPick = _roundService.GetRoundByNumber(_roundNumber);
+            var currentRound = _roundService.GetRoundByNumber(_roundNumber);
 
-            BindingMatches(currentPick);
+            BindingMatches(currentRound);
         }
 
         private void HighlightRoundNumber(int roundNumber)
