@@ -1,4 +1,4 @@
-// Jobs 1-4 of the app: start, log in, fixtures without an account, forgot password.
+// Start, log in, fixtures without an account, forgot password.
 using System;
 using System.Linq;
 using ElsaVel.Views;
@@ -13,14 +13,14 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job1_StartOpensTheLogInPage()
+        public void StartOpensTheLogInPage()
         {
             Assert.IsType<LoginPage>(Top);
             Assert.Contains("LOG IN", Screen);
         }
 
         [Fact]
-        public void Job2_LogIn_AlertsThenOpensTheDashboard()
+        public void LogIn_AlertsThenOpensTheDashboard()
         {
             var email = NewPlayer("Zoe", "Park");
 
@@ -43,7 +43,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job3_FixturesShowRoundsAndScores_BackReturnsToLogIn()
+        public void FixturesShowRoundsAndScores_BackReturnsToLogIn()
         {
             Tap("ButtonFixtures");
             Assert.IsType<MainPublicPage>(Top);
@@ -63,7 +63,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job4_ForgotPassword_InvalidEmailAlerts_KnownEmailThanks()
+        public void ForgotPassword_InvalidEmailAlerts_KnownEmailThanks()
         {
             var email = NewPlayer();
             Tap("LabelForgot");

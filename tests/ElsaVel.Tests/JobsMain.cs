@@ -1,4 +1,4 @@
-// Jobs 10-13 of the app: leaderboard, profile, change password, MainPage's frame.
+// Leaderboard, profile, change password, MainPage's frame.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -21,7 +21,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job10_Leaderboard_RanksWithTiesHighlightsThePlayer_PrizesPage()
+        public void Leaderboard_RanksWithTiesHighlightsThePlayer_PrizesPage()
         {
             LogIn("noah@example.com", "password1");
             Tap("LeaderboardLayout");
@@ -38,7 +38,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job11_Profile_TrophiesPagesEditAndSignOut()
+        public void Profile_TrophiesPagesEditAndSignOut()
         {
             LogIn("olivia@example.com", "password1");
             Tap("ShortNameLabel");
@@ -70,7 +70,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job12_ChangePassword_AlertsThenChangesIt()
+        public void ChangePassword_AlertsThenChangesIt()
         {
             var email = NewPlayer();
             LogIn(email);
@@ -96,7 +96,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public async Task Job13_MainPageFrame_TabsHeaderInitialsBackAndSpinner()
+        public async Task MainPageFrame_TabsHeaderInitialsBackAndSpinner()
         {
             LogIn(NewPlayer());
             foreach (var (tab, view, image) in new[] { ("PicksLayout", "PicksResult", "ImagePicks [image picks_active"), ("LeaderboardLayout", "LeaderboardView", "ImageLeaderboard [image leaderboard_active"), ("HeaderImage", "DashboardView", "ImageDashboard [image dashboard_active") })

@@ -1,4 +1,4 @@
-// Jobs 7-9 of the app: the dashboard with its popups, making picks, my picks.
+// The dashboard with its popups, making picks, my picks.
 using System.Linq;
 using System.Text.RegularExpressions;
 using ElsaVel.UIModel;
@@ -43,7 +43,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job7_Dashboard_PointsPositionBanner_ResultAndTrophyPopupsOnce()
+        public void Dashboard_PointsPositionBanner_ResultAndTrophyPopupsOnce()
         {
             var email = NewPlayer("Ivy", "Hart");
             Save(email, 3, 1, 1, 1);
@@ -89,7 +89,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job8_MakePicks_EachMatchTheQuestionThenFinish_PicksReachTheServer()
+        public void MakePicks_EachMatchTheQuestionThenFinish_PicksReachTheServer()
         {
             var email = NewPlayer("Max", "Ryan");
             LogIn(email);
@@ -119,7 +119,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job9_MyPicks_PickAndEditCurrentRound_HistoryWithPoints()
+        public void MyPicks_PickAndEditCurrentRound_HistoryWithPoints()
         {
             var email = NewPlayer("Finn", "Doyle");
             Save(email, 1, 1, 1, 2);

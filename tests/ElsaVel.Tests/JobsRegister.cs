@@ -1,4 +1,4 @@
-// Jobs 5-6 of the app: create an account (AU and NZ), and the registration form's validations.
+// Create an account (AU and NZ), and the registration form's validations.
 using System;
 using System.Linq;
 using ElsaVel.Views;
@@ -13,7 +13,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job5_CreateAccountAU_TermsRegisterLogInThankYouBegin()
+        public void CreateAccountAU_TermsRegisterLogInThankYouBegin()
         {
             Tap("LabelCreateAccount");
             Assert.IsType<AccountDetailsPage>(Top);
@@ -37,7 +37,7 @@ namespace ElsaVel.Tests
         }
 
         [Fact]
-        public void Job6_CreateAccountNZ_RegistersWithCountryCode2()
+        public void CreateAccountNZ_RegistersWithCountryCode2()
         {
             Environment.SetEnvironmentVariable("ELSAVEL_COUNTRY", "NZ");
             try
