@@ -141,7 +141,7 @@ namespace ElsaVel
 			{
 				FirstName = EntryFirstName.Text.Trim().Split(' ').First(),
 				LastName = EntryLastName.Text.Trim().Split(' ').Last(),
-				Password = EntryPassword.Text,
+				Password = EntryPassword.Text.Trim(),
 				Email = EntryEmail.Text,
 				PhoneNumber = EntryPhoneNumber.Text,
 				CompanyName = EntryCompanyName.Text,

@@ -152,7 +152,9 @@ namespace ElsaVel
             {
                 LabelIsMember.IsVisible = true;
                 StackIsMember.IsVisible = true;
+                PickerIsMember.SelectedIndexChanged -= SelectedIndexChanged;
                 PickerIsMember.SelectedIndex = 0; 
+                PickerIsMember.SelectedIndexChanged += SelectedIndexChanged;
             }
             else
             {
@@ -183,7 +185,9 @@ namespace ElsaVel
                 EntryMemberNumber.IsVisible = false;
                 LabelJoinMember.IsVisible = true;
                 StackJoinMember.IsVisible = true;
+                PickerJoinMember.SelectedIndexChanged -= SelectedIndexChanged;
                 PickerJoinMember.SelectedIndex = 0;
+                PickerJoinMember.SelectedIndexChanged += SelectedIndexChanged;
             }
         }
 
@@ -203,7 +207,7 @@ namespace ElsaVel
                 {
                     FirstName = EntryFirstName.Text.Trim().Split(' ').First(),
                     LastName = EntryLastName.Text.Trim().Split(' ').Last(),
-                    Password = EntryPassword.Text,
+                    Password = EntryPassword.Text.Trim(),
                     Email = EntryEmail.Text,
                     PhoneNumber = EntryPhoneNumber.Text,
                     CompanyName = EntryCompanyName.Text,

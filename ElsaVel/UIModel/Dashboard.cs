@@ -54,13 +54,13 @@ namespace ElsaVel.UIModel
                     return "";
 
                 var rankUnit = "TH";
-                if (Rank % 10 == 1 && Rank != 11)
+                if (Rank % 10 == 1 && Rank % 100 != 11)
                     rankUnit = "ST";
 
-                if (Rank % 10 == 2 && Rank != 12)
+                if (Rank % 10 == 2 && Rank % 100 != 12)
                     rankUnit = "ND";
 
-                if (Rank % 10 == 3 && Rank != 13)
+                if (Rank % 10 == 3 && Rank % 100 != 13)
                     rankUnit = "RD";
 
                 return rankUnit;

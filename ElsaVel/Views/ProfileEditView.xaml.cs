@@ -127,8 +127,8 @@ namespace ElsaVel.Views
 			UpdatePasswordRequest request = new UpdatePasswordRequest
 			{
 				Email = EntryEmail.Text,
-				Password = EntryCurrentPassword.Text,
-				NewPassword = EntryNewPassword.Text
+				Password = EntryCurrentPassword.Text.Trim(),
+				NewPassword = EntryNewPassword.Text.Trim()
 			};
 
 			BusinessLogic.Models.Response.LoginResponse response = await _userService.UpdatePassword( request );

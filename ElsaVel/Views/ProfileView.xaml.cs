@@ -51,6 +51,7 @@ namespace ElsaVel.Views
 
 			_parent = this.FindParentElement<MainPage>();
 			_parent.SetNavigation(false, Color.FromHex(Colors.DARKBLUE), Color.White, Color.FromHex(Colors.DARKBLUE), MainPageFooter.TimerAndProgress, null, BackButtonType.None, true);
+			TermWrapper.GestureRecognizers.Clear();
 			TermWrapper.GestureRecognizers.Add(new TapGestureRecognizer()
 			{
 				Command = new Command(() =>
@@ -59,6 +60,7 @@ namespace ElsaVel.Views
 					_parent.OpenView(new ExternalPageView(appModel.TermsAndConditions, this));
 				})
 			});
+			PolicyWrapper.GestureRecognizers.Clear();
 			PolicyWrapper.GestureRecognizers.Add(new TapGestureRecognizer()
 			{
 				Command = new Command(() =>

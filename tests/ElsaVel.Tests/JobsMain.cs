@@ -60,6 +60,8 @@ namespace ElsaVel.Tests
             Tap("PolicyWrapper");
             Assert.Contains("[web html: How to play Pick the winner", Screen);
             Tap("BackButtonImageWrapper");
+            // back on the profile, each of its rows opens its page once
+            MainLoop.Invoke(() => Assert.Single(All(Top).OfType<ProfileView>().Single().FindByName<StackLayout>("TermWrapper").GestureRecognizers));
             Tap("EDIT");
             Assert.Equal("ProfileEditView", View);
 
@@ -81,10 +83,10 @@ namespace ElsaVel.Tests
                 ("EntryCurrentPassword", "", "[Oops...] Please enter your current password"),
                 ("EntryCurrentPassword", "wrong1", "[Oops...] Please enter your new password"),
                 ("EntryNewPassword", "abc", "[Oops...] Please enter a password that contains at least 6 characters"),
-                ("EntryNewPassword", "newpass1", "[Oops...] Please re-type your new password"),
+                ("EntryNewPassword", "newpass1 ", "[Oops...] Please re-type your new password"),
                 ("EntryConfirmNewPassword", "newpass2", "[Oops...] Passwords don't match"),
-                ("EntryConfirmNewPassword", "newpass1", "[Oops...] The current password is incorrect."),
-                ("EntryCurrentPassword", Password, "[Success] Password has been changed")
+                ("EntryConfirmNewPassword", "newpass1 ", "[Oops...] The current password is incorrect."),
+                ("EntryCurrentPassword", Password + " ", "[Success] Password has been changed")
             };
             foreach (var (entry, text, alert) in steps)
             {

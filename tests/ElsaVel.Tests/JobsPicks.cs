@@ -82,7 +82,7 @@ namespace ElsaVel.Tests
         [Fact]
         public void Dashboard_RankSuffixes()
         {
-            foreach (var (rank, unit) in new[] { (1, "ST"), (2, "ND"), (3, "RD"), (11, "TH"), (12, "TH"), (13, "TH"), (21, "ST") })
+            foreach (var (rank, unit) in new[] { (1, "ST"), (2, "ND"), (3, "RD"), (11, "TH"), (12, "TH"), (13, "TH"), (21, "ST"), (111, "TH"), (112, "TH"), (113, "TH") })
             {
                 Assert.Equal(unit, new Dashboard { Rank = rank }.RankUnit);
             }

@@ -25,11 +25,20 @@ namespace ElsaVel.Tests
 
             var email = Fill("Mia", "Builders", "VIC");
             Pick("PickerIsMember", "No");
+            Pick("PickerType", "Staff");
+            Tap("ButtonCreate");
+            Assert.Contains("Please indicate if you are a lorsalix member", Alerts);
+            Pick("PickerIsMember", "No");
+            Pick("PickerJoinMember", "Yes");
+            Pick("PickerIsMember", "Yes");
+            Pick("PickerIsMember", "No");
+            Tap("ButtonCreate");
+            Assert.Contains("Please indicate if you are interested in joining the club", Alerts);
             Pick("PickerJoinMember", "Yes");
             Tap("ButtonCreate");
             Assert.IsType<ThankYouPage>(Top);
             var player = Server.Store.Players.Single(p => p.Email == email);
-            Assert.Equal(("Builders", "VIC", 1, false, true), (player.UserTypeStr, player.StateStr, player.CountryCode, player.IsMember, player.JoinMember));
+            Assert.Equal(("Staff", "VIC", 1, false, true), (player.UserTypeStr, player.StateStr, player.CountryCode, player.IsMember, player.JoinMember));
 
             Tap("ButtonBegin");
             Assert.IsType<MainPage>(Top);
@@ -99,7 +108,8 @@ namespace ElsaVel.Tests
             var email = Guid.NewGuid().ToString("N").Substring(0, 12) + "@elsavel.test";
             Type("EntryEmail", email);
             Type("EntryConfirmEmail", email);
-            Type("EntryPassword", Password);
+            // a trailing space, as the log-in page trims it
+            Type("EntryPassword", Password + " ");
             Type("EntryFirstName", firstName);
             Type("EntryLastName", "Lee");
             Type("EntryPhoneNumber", "0400 000 000");
